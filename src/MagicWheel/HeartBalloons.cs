@@ -1,0 +1,225 @@
+using System;
+using System.Collections.Generic;
+using System.Html;
+using System.Runtime.CompilerServices;
+using jQueryApi;
+using NsbMath;
+using ZendeNex;
+
+namespace MagicWheel
+{
+    public class HeartBalloons
+    {
+        private const string Css = @"
+#OuterHearts {
+    position: absolute;
+    top: -38px;
+    left: 0px;
+    width: 100%;
+    height: 650px;
+    overflow: visible;
+}
+.InnerHearts {
+    position: relative;
+    width: 100%;
+    height: 700px;
+}
+.ImgBalloon {
+    position: absolute;
+    width: 35px;
+    height: 35px;
+    z-index: 999;
+}
+img.PreLoad {
+    position: absolute;
+    top: -10000px;
+    left: -10000px;
+    width: 1px;
+    height: 1px;
+}
+img.Spinner32 {
+    position: absolute;
+    width: 32px;
+    height: 32px;
+    border: none;
+    z-index: 999;
+}
+";
+        private const string Html = @"
+<div id='OuterHearts'><div class='InnerHearts'></div></div>
+";
+        private const string HeartImg = "nsb/fw/images/heart.png";
+        private const string HeartImg2 = "nsb/fw/images/heart2.png";
+        private const string SpinnerImg = "nsb/fw/images/spinner32.gif";
+        public static jQueryObject BallonsEl;
+        private readonly List<string> _easings = new List<string>
+        {
+            "easeOutQuint",
+            "easeOutQuint",
+            "easeOutQuint",
+            "easeOutExpo",
+            "easeOutExpo",
+            "easeOutExpo",
+            "easeOutBack",
+            "easeOutBack",
+            "easeOutBack",
+            "easeInOutBack",
+            "easeInOutBack",
+            "easeOutElastic",
+        };
+        private static bool _preloaded;
+
+        public HeartBalloons()
+        {
+            MyCss.AddStyleOnce(typeof(HeartBalloons).FullName, Css);
+
+            if (!_preloaded)
+            {
+                jQuery.FromHtml("<img class='PreLoad'/>").Attribute("src", HeartImg).AppendTo(Document.Body);
+                jQuery.FromHtml("<img class='PreLoad'/>").Attribute("src", SpinnerImg).AppendTo(Document.Body);
+                _preloaded = true;
+            }
+        }
+
+        public HeartBalloons AppendTo(jQueryObject toEl)
+        {
+            if (BallonsEl != null) BallonsEl.Remove();
+            BallonsEl = jQuery.FromHtml(Html);
+            BallonsEl.AppendTo(toEl);
+            return this;
+        }
+
+        public void ReHeart()
+        {
+            List<string> v;
+            int i;
+
+            v = Input.Data.segs;
+            i = 0;
+
+            foreach (string e in v)
+            {
+                if (!Snsb.IsEmpty(e)) AddOne(i);
+                i++;
+            }
+        }
+
+        [AlternateSignature]
+        public extern void AddOne(int seg);
+
+        public static jQueryObject Spinner()
+        {
+            return jQuery.FromHtml("<img class='Spinner32' width='32' height='32'/>")
+            .Attribute("src", SpinnerImg)
+            .AppendTo("body");
+        }
+
+        public static void SpinnerOff()
+        {
+            jQuery.Select("img.Spinner32").Remove();
+        }
+
+        public void AddOne(int seg, Action fn)
+        {
+            fn = fn ?? delegate { };
+
+            Snsb.Defer(delegate
+            {
+                string easing;
+                double deg, tl, tt;
+                jQueryObject d;
+
+                easing = _easings[seg];
+
+                jQuery.Select("div.InnerHearts").Show();
+
+                deg = Trig.ToRadians(180 - Wheel.Instance.SegmentToDeg(seg));
+                tl = Wheel.Instance.Cx - 26 - (Wheel.Instance.Wp.Radius + 18) * Math.Cos(deg);
+                tt = Wheel.Instance.Cy + 12 - (Wheel.Instance.Wp.Radius + 18) * Math.Sin(deg);
+
+                d = jQuery.FromHtml("<img class='ImgBalloon stylable'/>").AppendTo("div.InnerHearts")
+                            .CSS(new
+                            {
+                                top = Wheel.Instance.Cy,
+                                left = Wheel.Instance.Cy,
+                            })
+                            .Attribute("src", HeartImg)
+                            .Data("seg", seg);
+
+                if (Wheel.Instance.Wp.OnHeartClick != null)
+                {
+                    d.Click(delegate (jQueryEvent e)
+                    {
+                        Wheel.Instance.Wp.OnHeartClick(
+                            (int)jQuery.FromElement(e.Target).GetDataValue("seg"));
+                    });
+                }
+
+                if (Wheel.Instance.Style.bAw) d.AddClass("desaturate");
+
+                var rc = seg*360/Wheel.Instance.Wp.Segs - 3;
+                AnimateRotate.ARotate(d, rc, new
+                {
+                    duration = 1200,
+                    easing,
+                    complete = fn,
+                    extra = new
+                    {
+                        top = tt,
+                        left = tl,
+                    }
+                }, rc -180);
+            });
+        }
+
+        public void RedUp(int seg)
+        {
+            jQuery.Select("img.ImgBalloon").Each(delegate(int i, Element domEl)
+            {
+                jQueryObject d;
+                int s;
+
+                d = jQuery.FromElement(domEl);
+                s = (int)d.GetDataValue("seg");
+
+                if (s <= seg)
+                {
+                    d.Attribute("src", HeartImg);
+                }
+                else
+                {
+                    d.Attribute("src", HeartImg2);
+                }
+            });
+        }
+
+        public void Hilite(int seg)
+        {
+            jQuery.Select("img.ImgBalloon").Each(delegate (int i, Element domEl)
+            {
+                jQueryObject d;
+                int s;
+
+                d = jQuery.FromElement(domEl);
+                s = (int)d.GetDataValue("seg");
+
+                if (s <= seg)
+                {
+                    d.Attribute("src", HeartImg2);
+                }
+                else
+                {
+                    d.Attribute("src", HeartImg);
+                }
+            });
+        }
+
+        public void Clear()
+        {
+            jQuery.Select("div.InnerHearts").FadeOut(1800, delegate
+            {
+                jQuery.Select("div.InnerHearts").Empty().Show();
+            });
+        }
+    }
+}
