@@ -69,7 +69,7 @@ namespace MagicWheel
 
             spintype = width < 0 ? "spincc" : "spincw";
             width = (int)Math.Abs(width);
-            sduration = width / 188 * 10000;
+            sduration = width * 10000 / 188;
             jQuery.Select(id).Remove();
 
             jQueryObject d = jQuery.FromHtml("<img id='" +id.Substr(1)+ "' class='"

@@ -220,7 +220,7 @@ namespace MagicWheel
         /// Lets callers erase without an event, as PopEditInstance does.
         /// </summary>
         [AlternateSignature]
-        public extern void DoOnErase();
+        public void DoOnErase() { DoOnErase(null); }
 
         protected override int SlideOpenSpeed
         {
@@ -282,10 +282,10 @@ namespace MagicWheel
         /// Lets the constructor pass a stored flag instead of a click event.
         /// </summary>
         [AlternateSignature]
-        public extern void ToggleBorder(bool on);
+        public void ToggleBorder(bool on) { ToggleBorder((object)on); }
 
         [AlternateSignature]
-        private extern void Ask();
+        private void Ask() { Ask(null); }
 
         public void DoOnMyGrid(jQueryEvent e)
         {
@@ -320,12 +320,12 @@ namespace MagicWheel
                        }, 500);
         }
 
-        public void ToggleBorder(jQueryEvent e)
+        public void ToggleBorder(object e)
         {
             // A boolean arrives here through the event parameter. true means "border on", so
             // doBorder is its negation. A click instead toggles from the current class.
             bool handIt = Type.GetScriptType(e) != "boolean";
-            bool doBorder = handIt ? Element.Is(".borderCloud") : !(bool) (object) e;
+            bool doBorder = handIt ? Element.Is(".borderCloud") : !(bool) e;
             if (doBorder)
             {
                 Element.RemoveClass("borderCloud");

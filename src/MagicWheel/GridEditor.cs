@@ -7,7 +7,6 @@ using jQueryApi.UI.Interactions;
 using jQueryApi.UI.Widgets;
 using MagicWheel;
 using ZendeNex;
-using My = MagicWheel.MyPage;
 
 namespace MagicWheel {
   /// <summary>
@@ -190,6 +189,20 @@ div.gridEditDragItem {
     private SavedGrids _grids;
     private readonly GridCloud _cloud;
     private jQueryObject _ulGrids, _ulItems;
+
+    public GridEditor(GridCloud cloud, jQueryObject initiatingBtn) :base(initiatingBtn, new Dictionary("left", 8, "width", 460, "height", 500)) {
+      // A pop already open is only closed, and this one stays without an Element.
+      if (Element == null) return;
+      PrefixFree.AddStyleOnce(typeof(GridEditor).FullName, Css);
+      _cloud = cloud;
+      Element.AddClass("gridCloudEditor").Append("<h3 class='title'>my vision grids</h3>");
+      _ulItems = jQuery.FromHtml("<div id='CurrentGrid' class='list gridListBox'><label class='items'></label><ul></ul></div>").AppendTo(Element).Find("ul");
+      jQuery.FromHtml("<button class='button weebly'>save this grid</button>").AppendTo(Element).On("click", DoSaveGrid);
+      _ulGrids = jQuery.FromHtml("<div id='LoadGrid' class='list gridListBox'><label class='label'>saved grids (drop items here)</label><ul></ul></div>").AppendTo(Element).Find("ul");
+      jQuery.FromHtml("<button class='button weebly'>erase the cloud</button>").AppendTo(Element).On("click", DoEraseCloud);
+      if (!Snsb.IsPxUser) jQuery.FromHtml("<div id='Anonymous'>Not signed in: your grids are kept for this browser only.</div>").AppendTo(Element);
+      LoadGridsAw(Await.AsyncAw);
+    }
 
     /// <summary>
     /// Px users are keyed by MasterId; anyone else by FbApi.Id, or "anonymous" when that is null.

@@ -105,7 +105,7 @@ img.Spinner32 {
         }
 
         [AlternateSignature]
-        public extern void AddOne(int seg);
+        public void AddOne(int seg) { AddOne(seg, null); }
 
         public static jQueryObject Spinner()
         {

@@ -258,8 +258,8 @@ textarea.Input {
         private void AddPrompts(jQueryObject el, int seg)
         {
             // seg + 2 maps -2 to "were", -1 to "yatta" and slices 0 to 3 to "first" through
-            // "fourth". Any seg outside -2 to 3 falls off the array.
-            string key = (new[] { "were", "yatta", "first", "second", "third", "fourth" })[seg + 2];
+            // "fourth". Any seg outside -2 to 3 falls off the list and gets no key.
+            string key = (new List<string> { "were", "yatta", "first", "second", "third", "fourth" })[seg + 2] ?? "";
             // A missing prompt falls back to the "second" prompt. Examples have no fallback.
             string prompt = _wheel.Wp.Prompts[key] ?? _wheel.Wp.Prompts["second"];
             string ex = _wheel.Wp.Examples[key];
@@ -335,7 +335,7 @@ textarea.Input {
         /// Lets EditWere be called with no event; the event is never read.
         /// </summary>
         [AlternateSignature]
-        extern public void EditWere();
+        public void EditWere() { EditWere(null); }
 
         public void EditWere(jQueryEvent e)
         {

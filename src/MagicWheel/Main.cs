@@ -151,6 +151,7 @@ h3.instructions {
                         Memes.Load();
                         new TuWidget();
                     }
+                    if (!DontLoadWheel) Wheel.StartWheel(null);
                 });
                 // Signing in or out reloads the whole page.
                 jQuery.Document.On("PxUserLoggedIn PxUserLoggedOut", delegate { BrowserUser.ReloadPage(); });

@@ -71,18 +71,18 @@ namespace MagicWheel
         }
 
         [AlternateSignature]
-        public static extern void Ping(string item);
+        public static void Ping(string item) { Ping(item, null, null); }
 
         [AlternateSignature]
-        public static extern void Ping(string item, string msg);
+        public static void Ping(string item, string msg) { Ping(item, msg, null); }
 
         [AlternateSignature]
-        public static extern void Ping(string item, Action afterWaitFn);
+        public static void Ping(string item, Action afterWaitFn) { Ping(item, afterWaitFn, null); }
 
-        public static void Ping(string item, Dictionary msgdata, Action afterWaitFn)
+        public static void Ping(string item, object msgdata, Action afterWaitFn)
         {
             var noStore = item == KyLoadFwPage ||
-                (item == KyNewFwPage && (bool)Storage.GetLocal(KyNewFwPage)) ||
+                (item == KyNewFwPage && (bool)(Storage.GetLocal(KyNewFwPage) ?? false)) ||
                 Input.Data.yatta == "x";
 
             _pingOffline = Project.Config.Offline;
@@ -100,7 +100,7 @@ namespace MagicWheel
             {
                 MyData data;
 
-                afterWaitFn = Script.Value(afterWaitFn, (Action)(object)msgdata);
+                afterWaitFn = Script.Value(afterWaitFn, msgdata as Action);
                 afterWaitFn = Type.GetScriptType(afterWaitFn) == "function" ? afterWaitFn : null;
                 msgdata = Type.GetScriptType(msgdata) == "function" ? null : msgdata;
 
@@ -112,7 +112,7 @@ namespace MagicWheel
                 if (msgdata == null || Type.GetScriptType(msgdata) != "object") msgdata = new Dictionary();
 
                 if (!String.IsNullOrEmpty(BrowserUser.GeoInfo.ip))
-                    msgdata["ip"] = BrowserUser.GeoInfo.ip;
+                    ((Dictionary)msgdata)["ip"] = BrowserUser.GeoInfo.ip;
 
                 data = new MyData();
                 if (item != KyLoadFwPage)
@@ -178,7 +178,7 @@ namespace MagicWheel
                         }
                     }
 
-                    updtime = Script.Value<int>((int)o[ChangeFile], 0);
+                    updtime = Script.Value<int>((int)(o[ChangeFile] ?? 0), 0);
                     if (item == KyNewFwPage)
                     {
                         Storage.SetLocal(KyNewFwPage, true);
@@ -203,7 +203,7 @@ namespace MagicWheel
             const string Html = @"<div id='MyPopNote'><textarea placeholder='developer note'></textarea></div>";
             jQueryObject el;
 
-            if (!(bool)Storage.GetLocal("@NsbDebug")) return;
+            if (!(bool)(Storage.GetLocal("@NsbDebug") ?? false)) return;
 
             Snsb.CancelEvent(e);
             el = jQuery.FromHtml(Html);

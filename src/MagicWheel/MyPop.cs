@@ -48,7 +48,7 @@ namespace MagicWheel
         private readonly int _leftOffset = 8; // allow for special shadow out to the side
 
         [AlternateSignature]
-        protected extern void Close();
+        protected void Close() { Close(null); }
 
         public MyPop(jQueryObject initiatingBtn, Dictionary options)
         {
@@ -58,7 +58,7 @@ namespace MagicWheel
             // opener click closes instead of opening.
             if (Instance != null)
             {
-                Close();
+                Instance.Close();
             }
             else
             {

@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using jQueryApi;
 using jQueryApi.UI;
 using jQueryApi.UI.Widgets;
-using My = MagicWheel.MyPage;
 
 namespace MagicWheel {
   public class MyPopBtn {
@@ -38,6 +37,7 @@ namespace MagicWheel {
 
     [AlternateSignature]
     public MyPopBtnOptions(params object[] options) {
+      ScriptExtensions.SetFields(this, options);
     }
   }
 }

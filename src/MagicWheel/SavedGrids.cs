@@ -4,7 +4,6 @@ using jQueryApi;
 using jQueryApi.UI;
 using jQueryApi.UI.Interactions;
 using jQueryApi.UI.Widgets;
-using My = MagicWheel.MyPage;
 
 namespace MagicWheel {
   /// <summary>

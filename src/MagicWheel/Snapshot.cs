@@ -52,7 +52,7 @@ namespace MagicWheel
 
                 rr = Wheel.Instance.Wp.Radius - LineHeight;
 
-                foreach (Element div in (List<Element>)(object)d)
+                foreach (Element div in d.GetElements())
                 {
                     txt = (string)jQuery.FromElement(div).GetDataValue("txt");
                     a.PrintLine(txt, start, start + 90, rr);

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using jQueryApi;
 using ZendeNex;
-using My = MagicWheel.MyPage;
 
 namespace MagicWheel {
   public class UrTenWheel :WheelDef {

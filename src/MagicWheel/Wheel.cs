@@ -437,17 +437,17 @@ textarea.OnTextCopy {
 		}
 
 		[AlternateSignature]
-		public extern void RedrawWheel();
+		public void RedrawWheel() { RedrawWheel((object)null); }
 		[AlternateSignature]
-		public extern void RedrawWheel(Action after);
+		public void RedrawWheel(Action after) { RedrawWheel((object)after); }
 		/// <summary>
 		/// The three RedrawWheel forms share one script function. When given a function, the text
 		/// is redrawn and the function called after the wheel. A window resize event, or no
 		/// argument, redraws the wheel only.
 		/// </summary>
-		public void RedrawWheel(jQueryEvent e)
+		public void RedrawWheel(object e)
 		{
-			var fn = (Action)(object)e;
+			var fn = e as Action;
 			//redraw in case of resize event from Window
 			DrawWholeWheel(Type.GetScriptType(fn) == "function" ? (Action)delegate
 			{
@@ -494,7 +494,7 @@ textarea.OnTextCopy {
 			}
 		}
 		[AlternateSignature]
-		public static extern void ReWheel();
+		public static void ReWheel() { ReWheel(null); }
 		public static void ReWheel(Action afterCreateWheel)
 		{
 			var el = Instance.FwEl;
@@ -719,7 +719,7 @@ textarea.OnTextCopy {
 		}
 
 		[AlternateSignature]
-		public extern void DrawTo(string text, int pieIdx);
+		public void DrawTo(string text, int pieIdx) { DrawTo(text, pieIdx, null); }
 
 		public void DrawTo(string text, int pieIdx, Action fn)
 		{
@@ -1436,13 +1436,13 @@ textarea.OnTextCopy {
 		}
 
 		[AlternateSignature]
-		public extern void DrawCenter(string text);
+		public void DrawCenter(string text) { DrawCenter(text, 0); }
 
 		public void DrawCenter(string text, int fadeIn)
 		{
 			// Position below is a jQuery UI method, so drawing polls every 13ms until jQuery UI is
 			// loaded.
-			if (!(bool)Script.Literal("window.jQuery.ui"))
+			if (!(bool)Script.Literal("!!window.jQuery.ui"))
 			{
 				Snsb.Defer(
 					delegate { DrawCenter(text, fadeIn); }, 13
@@ -1499,7 +1499,7 @@ textarea.OnTextCopy {
 			// The white disc on #PieBack shows through the translucent #Pie canvas.
 			DrawWhiteBack();
 
-			var angle = 360 / Wp.Segs;
+			var angle = 360d / Wp.Segs;
 			// Wedge boundaries fall half a segment either side of 0 degrees, offset by
 			// InitialRotation.
 			var anglecur = angle / 2 - Wp.InitialRotation;
@@ -1547,7 +1547,7 @@ textarea.OnTextCopy {
 		}
 
 		[AlternateSignature]
-		public extern void DrawCursorByDeg(int deg);
+		public void DrawCursorByDeg(int deg) { DrawCursorByDeg(deg, null); }
 
 		public void DrawCursorByDeg(int deg, string colorKey)
 		{
@@ -1579,7 +1579,7 @@ textarea.OnTextCopy {
 		}
 
 		[AlternateSignature]
-		public extern void DrawCursorBySeg(int seg);
+		public void DrawCursorBySeg(int seg) { DrawCursorBySeg(seg, null); }
 
 		public void DrawCursorBySeg(int seg, string color)
 		{
@@ -1633,7 +1633,7 @@ textarea.OnTextCopy {
 			jQueryEventHandler onColor = (jQueryEvent e) =>
 				{
 					// Calls the Style method named by the swatch's theme key.
-					Script.Literal("{0}[{1}]()", Style, jQuery.FromElement(e.Target)
+					Type.InvokeMethod(Style, (string)jQuery.FromElement(e.Target)
 						.GetDataValue("styleName"));
 					e.CancelEvent();
 				};

@@ -4,7 +4,6 @@ using jQueryApi;
 using jQueryApi.UI;
 using MagicWheel;
 using ZendeNex;
-using My = MagicWheel.MyPage;
 
 namespace MagicWheel {
   public class WheelExport {

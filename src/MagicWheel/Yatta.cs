@@ -15,7 +15,7 @@ namespace MagicWheel
         #region YATTA Spin
         public const string WheelFinishEv = "PnxWheelFinishEv";
 
-        [AlternateSignature]extern public static void YattaSpin();
+        [AlternateSignature]public static void YattaSpin() { YattaSpin(null); }
 
         public static void OnYatta()
         {

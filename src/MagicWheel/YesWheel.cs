@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using jQueryApi;
 using ZendeNex;
-using My = MagicWheel.MyPage;
 
 namespace MagicWheel {
   public class YesWheel :WheelDef {
@@ -115,7 +114,7 @@ namespace MagicWheel {
       Wheel.Instance.DrawCursorBySeg(_currentSequence);
       Wheel.Instance.Balloons.RedUp(Segs);
       // Saved data already marked finalized skips straight to the finished state.
-      if ((bool)Input.Data.GetMore("finalized")) DoOnReload();
+      if ((bool)(Input.Data.GetMore("finalized") ?? false)) DoOnReload();
     }
 
     public void DoOnFinish() {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Pnx.MyWebPageParts;
 using ZendeNex;
-using ZendeNex.SudoClips;
 using jQueryApi;
 using jQueryApi.UI;
 using jQueryApi.UI.Widgets;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using jQueryApi;
 using jQueryApi.UI;
-using Pnx.MyWebPageParts;
 using ZendeNex;
 using System.Html;
 using jQueryApi.UI.Widgets;
@@ -74,7 +73,7 @@ namespace TuneUp {
         public jQueryObject Element;
 
         [AlternateSignature]
-        public extern void Close();
+        public void Close() { Close(null); }
 
         public TuDetailEditor(TuWidget widget) {
             _widget = widget;

@@ -32,16 +32,16 @@ namespace TuneUp {
 		/// without an event argument.
 		/// </summary>
 		[AlternateSignature]
-		public extern void Start();
+		public void Start() { Start(null); }
 
 		[AlternateSignature]
-		public extern void Next();
+		public void Next() { Next(null); }
 
 		[AlternateSignature]
-		public extern void Finished();
+		public void Finished() { Finished(null); }
 
 		[AlternateSignature]
-		public extern void Save();
+		public void Save() { Save(null); }
 
 		public int Count {
 			get { return steps.Count; }
@@ -324,6 +324,7 @@ namespace TuneUp {
 		public bool finalStep;
 		public SavedGrid grid;
 		public bool hideSpokes;
+		public bool hideSegSelect;
 		public bool isDone;
 		public bool isSkipped;
 		public bool isStarted;

@@ -12,7 +12,7 @@ namespace ZendeNex
     [IgnoreNamespace]
     public class PnxDialogOptions
     {
-        public PnxDialogOptions(params object[] options) { }
+        public PnxDialogOptions(params object[] options) { ScriptExtensions.SetFields(this, options); }
         public List<System.Collections.Dictionary> buttons;
         public Action cancelFn;
         public Action okFn;
@@ -39,7 +39,7 @@ namespace ZendeNex
 ";
 
 		[AlternateSignature]
-		public extern static jQueryEventHandler CloseCx();
+		public static jQueryEventHandler CloseCx() { return CloseCx(null); }
 
 		/// jQ UI dialog wrapper.
 		public static void Aw(

@@ -1,0 +1,1 @@
+// Stands for the compiled page script; the ping answer reports this file's time.
