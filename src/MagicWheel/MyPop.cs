@@ -34,6 +34,9 @@ namespace MagicWheel
 #MyPopEditor .closer:active, #MyPopEditor .closer:visited {
     color: rgba(255,255,255,.55);
 }
+#MyPopEditor .myPopOpenerClone {
+    position: absolute;
+}
 ";
         public static MyPop Instance;
         protected readonly int H;
