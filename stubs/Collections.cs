@@ -64,6 +64,8 @@ namespace System.Collections.Generic
     {
         public List() { }
         public List(params T[] items) { foreach (var x in items) Add(x); }
+        // As a JS array's loop: by index, so setting an item while looping is fine.
+        public new IEnumerator<T> GetEnumerator() { for (var i = 0; i < Count; i++) yield return base[i]; }
 
         public new T this[int index]
         {
