@@ -11,6 +11,7 @@ namespace TuneUp {
 	public class TuWidget {
 		const string Css = @"
 #TuWidget {
+    position: relative;
     margin: 12px 0;
     padding-bottom: 8px;
     overflow: hidden;
