@@ -170,8 +170,8 @@ namespace TuneUp {
 			isModified = true;
 			if(IsStepPage) {
 				// The wheel is captured only on the step's own page, after the step has started
-				// and some input is filled.
-				if(CurrentStep.isStarted && Wheel.Instance != null && Input.First.IsAnyFilled) CurrentStep.savedWheel = Input.Data;
+				// and some input is filled (a wheel still waiting to draw has no slices yet).
+				if(CurrentStep.isStarted && Wheel.Instance != null && Input.First != null && Input.First.IsAnyFilled) CurrentStep.savedWheel = Input.Data;
 			}
 			// Keeps the previous grid when no grid is currently present.
 			grid = GridCloud.TheGrid ?? grid;
