@@ -140,6 +140,7 @@ namespace TuneUp {
 
 		public void StepDone() {
 			Data.CurrentStep.isDone = true;
+			Data.CurrentStep.isSkipped = false;
 			Data.CurrentStep.stopTime = new Date().GetTime();
 			Data.Save();
 			_next.Show();

@@ -114,8 +114,8 @@ namespace TuneUp {
 
 		/// <summary>
 		/// Marks an unfinished current step as skipped and done, then moves to the first step not
-		/// done. Once the session is done, a skipped step also stops the scan. For done, skipped,
-		/// not-done steps this gives index 2 before finishing and 1 after.
+		/// done. Once the session is done, a skipped step also stops the scan; the final step always
+		/// does. For done, skipped, not-done steps this gives index 2 before finishing and 1 after.
 		/// </summary>
 		public void Next(jQueryEvent e) {
 			var oldStep = CurrentStep;
@@ -125,7 +125,7 @@ namespace TuneUp {
 			}
 			step = 0;
 			foreach(var thisStep in steps) {
-				if(!thisStep.isDone || done && thisStep.isSkipped) break;
+				if(!thisStep.isDone || done && thisStep.isSkipped || thisStep.finalStep) break;
 				step++;
 			}
 			// oldStep was captured before step moved. Leaving the final step clears stored data
