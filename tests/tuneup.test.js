@@ -1,0 +1,145 @@
+// Jobs 17 and 18: the tune-up session across the pages, and its step details.
+'use strict';
+const { test, after } = require('node:test');
+const assert = require('node:assert');
+const { startServer, openPage, waitForText, assertNoErrors, closeAll } = require('./helpers');
+
+after(closeAll);
+
+const TOPIC = '/PnxTools/QuickElevator';
+const NAMES = ['create your vision cloud', 'appreciation - the golden goose that gives',
+  "clear out the cobwebs using ho'oponopono", 'find your true yes right now',
+  'your play elevator has arrived at your floor'];
+const tu = async s => (await s.store()).topics[TOPIC];
+const seen = async (page, num, name) => {
+  await waitForText(page, '#TuWidget .stepNum', num, 20000);
+  await waitForText(page, '#TuWidget .stepName', name);
+};
+
+// Opens a page inside a session stored on the server as it was, step names and progress only.
+async function resume(s, path, data) {
+  data.steps = NAMES.map((name, i) => Object.assign({ name, isDone: true, isStarted: true }, data.steps[i]));
+  await fetch(s.url + 'nsb/base/App/sql.storage.php', { method: 'POST',
+    body: JSON.stringify({ op: 'save', topic: TOPIC, data: Object.assign({ started: true, topic: TOPIC }, data) }) });
+  return openPage(s, path, { sessionStorage: { PnxTuneUp: JSON.stringify({ type: 'System.String', value: TOPIC }) } });
+}
+
+async function cloud(page) {
+  for (const w of ['joy', 'peace', 'light', 'ease', 'fun']) {
+    await page.click('#GridCloud');
+    await page.fill('#GridCloudInput', w);
+    await page.press('#GridCloudInput', 'Enter');
+    await page.waitForTimeout(400);
+  }
+}
+
+// Fills a wheel from its centre: n entries, each ended by Enter.
+async function wheel(page, n) {
+  await page.click('#CenterText', { timeout: 20000 });
+  for (let i = 0; i < n; i++) {
+    await page.fill('#InputOuter textarea', 'w' + i);
+    await page.press('#InputOuter textarea', 'Enter');
+    await page.waitForTimeout(300);
+  }
+}
+
+const next = async page => {
+  await page.click('#TuNextBtn', { timeout: 10000 });
+};
+
+test('job 17: a session runs its steps in order across the pages', async () => {
+  const s = await startServer();
+  const page = await openPage(s, 'index.html', { clock: true });
+  await page.click('#TuStartBtn', { timeout: 20000 });
+  await page.waitForURL(/appreciation/);
+  await seen(page, '1', NAMES[0]);
+  await waitForText(page, '#TuWidget .quotation', 'Within 17 seconds');
+  await waitForText(page, '#TuWidget .quoteBy', 'Abraham');
+  await waitForText(page, '.tuTime', 'of est 2–3 min');
+  assert.match(await page.textContent('.tuTime'), /^0:0\d of est 2–3 min$/);
+  assert.ok(!await page.isVisible('#TuNextBtn'));
+  await cloud(page);
+  await next(page);
+  await seen(page, '2', NAMES[1]);
+  await waitForText(page, '#TuWidget .bottomBox', 'Appreciation is:');
+  await wheel(page, 6);
+  await next(page);
+  await page.waitForURL(/hooponopono/);
+  await seen(page, '3', NAMES[2]);
+  await wheel(page, 6);
+  await page.click('.ui-dialog-buttonpane button');
+  assert.ok(!await page.isVisible('#TuNextBtn'));
+  await page.clock.fastForward(69000);
+  await next(page);
+  await page.waitForURL(/yes-wheel/);
+  await seen(page, '4', NAMES[3]);
+  await wheel(page, 5);
+  for (let k = 0; k < 4; k++) {
+    await page.waitForTimeout(1500);
+    await page.locator('.ImgBalloon').nth(4).click();
+  }
+  await next(page);
+  await page.waitForURL(/index/);
+  await seen(page, '♥', NAMES[4]);
+  const d = await tu(s);
+  assert.deepStrictEqual([d.step, d.done, d.grid.items.length], [4, true, 5]);
+  assert.deepStrictEqual(d.steps.map(x => [x.isDone, x.isSkipped, !!x.savedWheel]),
+    [[true, false, false], [true, false, true], [true, false, true], [true, false, true], [true, false, false]]);
+  assert.strictEqual(d.steps[3].savedWheel.more.finalized, true);
+  assertNoErrors(page);
+});
+
+test('job 18: step details list, skip, show/hide time, jump back, quit', async () => {
+  const s = await startServer();
+  const page = await openPage(s, 'index.html');
+  await page.click('#TuStartBtn', { timeout: 20000 });
+  await page.waitForURL(/appreciation/);
+  await page.click('#TuDetailsBtn', { timeout: 20000 });
+  assert.deepStrictEqual(await page.locator('#StepList .stepName').allTextContents(), NAMES.slice(0, 4));
+  await waitForText(page, '#StepList .ui-accordion-content-active', 'vision cloud');
+  await page.click('.noTimesCk');
+  assert.ok(!await page.isVisible('.tuTime'));
+  await page.click('.skipBtn');
+  await seen(page, '2', NAMES[1]);
+  assert.ok(!await page.isVisible('.tuTime'));
+  await page.click('#TuDetailsBtn');
+  await page.click('.noTimesCk');
+  await waitForText(page, '.tuTime', 'of est 2–5 min');
+  await page.click('#StepList .checkMark.red');
+  await seen(page, '1', NAMES[0]);
+  assert.deepStrictEqual((await tu(s)).steps.map(x => x.isSkipped), [true, false, false, false, false]);
+  await page.click('#TuDetailsBtn');
+  await page.click('.quitBtn');
+  await page.waitForSelector('#TuStartBtn', { timeout: 20000 });
+  assert.strictEqual(await tu(s), undefined);
+  assert.strictEqual(await page.evaluate(() => sessionStorage.PnxTuneUp), undefined);
+  assertNoErrors(page);
+});
+
+test('a reload resumes the stored session with new step texts, its progress and wheel kept', async () => {
+  const s = await startServer();
+  const page = await resume(s, 'appreciation.html', { step: 1, steps: [{ text: 'old', visitCount: 1 },
+    { isDone: false, visitCount: 1, savedWheel: { were: ' ', yatta: 'sun', segs: ['sky', '', '', '', ''] } }] });
+  await seen(page, '2', NAMES[1]);
+  await waitForText(page, '#TuWidget .instructions', 'Pick a subject');
+  await waitForText(page, '#CenterText', 'sun', 20000);
+  const d = await tu(s);
+  assert.deepStrictEqual([d.steps[0].isDone, d.steps[0].text.slice(0, 8), d.steps[1].visitCount], [true, 'Click on', 2]);
+  assert.ok(!await page.isVisible('#TuNextBtn'));
+  assertNoErrors(page);
+});
+
+test('once done, a redone skipped step leads to the final step, whose next ends the session', async () => {
+  const s = await startServer();
+  const page = await resume(s, 'appreciation.html', { done: true, step: 0, steps: [{ isSkipped: true }] });
+  await seen(page, '1', NAMES[0]);
+  await cloud(page);
+  await next(page);
+  await page.waitForURL(/index/);
+  await seen(page, '♥', NAMES[4]);
+  assert.strictEqual((await tu(s)).steps[0].isSkipped, false);
+  await next(page);
+  await page.waitForSelector('#TuStartBtn', { timeout: 20000 });
+  assert.strictEqual(await tu(s), undefined);
+  assertNoErrors(page);
+});
