@@ -11,6 +11,7 @@ namespace TuneUp {
 	public class TuWidget {
 		const string Css = @"
 #TuWidget {
+    position: relative;
     margin: 12px 0;
     padding-bottom: 8px;
     overflow: hidden;
@@ -139,6 +140,7 @@ namespace TuneUp {
 
 		public void StepDone() {
 			Data.CurrentStep.isDone = true;
+			Data.CurrentStep.isSkipped = false;
 			Data.CurrentStep.stopTime = new Date().GetTime();
 			Data.Save();
 			_next.Show();

@@ -114,8 +114,8 @@ namespace TuneUp {
 
 		/// <summary>
 		/// Marks an unfinished current step as skipped and done, then moves to the first step not
-		/// done. Once the session is done, a skipped step also stops the scan. For done, skipped,
-		/// not-done steps this gives index 2 before finishing and 1 after.
+		/// done. Once the session is done, a skipped step also stops the scan; the final step always
+		/// does. For done, skipped, not-done steps this gives index 2 before finishing and 1 after.
 		/// </summary>
 		public void Next(jQueryEvent e) {
 			var oldStep = CurrentStep;
@@ -125,7 +125,7 @@ namespace TuneUp {
 			}
 			step = 0;
 			foreach(var thisStep in steps) {
-				if(!thisStep.isDone || done && thisStep.isSkipped) break;
+				if(!thisStep.isDone || done && thisStep.isSkipped || thisStep.finalStep) break;
 				step++;
 			}
 			// oldStep was captured before step moved. Leaving the final step clears stored data
@@ -170,8 +170,8 @@ namespace TuneUp {
 			isModified = true;
 			if(IsStepPage) {
 				// The wheel is captured only on the step's own page, after the step has started
-				// and some input is filled.
-				if(CurrentStep.isStarted && Wheel.Instance != null && Input.First.IsAnyFilled) CurrentStep.savedWheel = Input.Data;
+				// and some input is filled (a wheel still waiting to draw has no slices yet).
+				if(CurrentStep.isStarted && Wheel.Instance != null && Input.First != null && Input.First.IsAnyFilled) CurrentStep.savedWheel = Input.Data;
 			}
 			// Keeps the previous grid when no grid is currently present.
 			grid = GridCloud.TheGrid ?? grid;
