@@ -14,5 +14,6 @@ public static class Program
         RuntimeHelpers.RunClassConstructor(typeof(MagicWheel.Main).TypeHandle);
         RuntimeHelpers.RunClassConstructor(typeof(MagicWheel.My).TypeHandle);
         RuntimeHelpers.RunClassConstructor(typeof(MagicWheel.Snapshot).TypeHandle);
+        RuntimeHelpers.RunClassConstructor(typeof(ZendeNex.Surface).TypeHandle);
     }
 }

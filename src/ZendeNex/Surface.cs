@@ -15,6 +15,9 @@ namespace ZendeNex
 ";
         public static bool HiderShown;
 
+        // AboveHider holds from the start, also before the cover is first shown.
+        static Surface() { MyCss.AddStyleOnce(typeof(Surface).FullName, Css); }
+
         public static jQueryObject Hider(bool show) => Hider(show, 0.25, "#000", null);
 
         public static jQueryObject Hider(bool show, double opacity, string color, jQueryObject body)
