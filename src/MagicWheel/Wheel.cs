@@ -871,9 +871,9 @@ textarea.OnTextCopy {
 			var h = Wp.Radius - _lh - innerPad;
 			for (; h > Wp.InnerRadius; h -= _lh)
 			{
-				var x1 = Cx - Wp.Pad - 2d - 8d + (int)Math.Cos(angle1.ToRadians()) * h;
-				var y1 = Cy - Wp.Pad - 2d + tweakExtra + (int)Math.Sin(angle1.ToRadians()) * h;
-				var x2 = Cx + (int)Math.Cos(angle2.ToRadians()) * h;
+				var x1 = Cx - Wp.Pad - 2d - 8d + Math.Cos(angle1.ToRadians()) * h;
+				var y1 = Cy - Wp.Pad - 2d + tweakExtra + Math.Sin(angle1.ToRadians()) * h;
+				var x2 = Cx + Math.Cos(angle2.ToRadians()) * h;
 				var piebox = new Cpt(x1, y1 - _lh, x2 - x1 - Wp.Pad - 2d, _lh, h);
 				_boxes.Add(piebox);
 			}
@@ -1409,8 +1409,8 @@ textarea.OnTextCopy {
 		//rad: WheelRad minus innerSpace
 		public List<int> DegToXy(double deg, double rad)
 		{
-			var x = (int)Math.Round(rad * ((int)Math.Cos(deg.ToRadians())));
-			var y = (int)Math.Round(rad * ((int)Math.Sin(deg.ToRadians())));
+			var x = (int)Math.Round(rad * (Math.Cos(deg.ToRadians())));
+			var y = (int)Math.Round(rad * (Math.Sin(deg.ToRadians())));
 			return new List<int>(x, y);
 		}
 
