@@ -73,7 +73,8 @@ namespace jQueryApi
                 JsBridge.Set(js, "success", (Action<object, string>)((d, s) => o.Success(d, s, null)));
             if (o.Error != null)
                 JsBridge.Set(js, "error", (Action<object, string, string>)((x, s, e) => o.Error(null, s, new Exception(e ?? s))));
-            JsBridge.CallPath("jQuery.ajax", js);
+            // The jqXHR (a thenable) must not cross to C#: it would become a Task whose failure goes unhandled.
+            JsBridge.Literal("(function (o, f) { if (f) o.error = function (x, s, e) { f(null, s, e); }; jQuery.ajax(o); })({0}, {0}.error)", js);
         }
 
         /// <summary>Copies each field of source that is set (not its type's default) onto target.</summary>
