@@ -275,10 +275,10 @@ textarea.Input {
             Yatta.UnYatta();
             if (_editing != null && _editing.Length > 0) _editing.Parent().Remove();
             int seg = _seg;
-            int slices = 360 / _wheel.Wp.Segs;
+            double slices = 360d / _wheel.Wp.Segs;
             // The Rotated terms cancel to 90. With 4 segs, slices is 90 and slice 1 gives 90 - 45
-            // - 90 = -45. With 7 segs, integer division makes slices 51.
-            _cursorDeg = seg * slices - slices / 2 - (int)(_wheel.Rotated - (_wheel.Rotated - 90));
+            // - 90 = -45. With 7 segs, slices is 51.43 and the degree is truncated.
+            _cursorDeg = (int)(seg * slices - slices / 2 - (int)(_wheel.Rotated - (_wheel.Rotated - 90)));
             string text = Data.segs[seg] ?? "";
             _wasEmpty = string.IsNullOrEmpty(text);
             jQueryObject outer = jQuery.FromHtml("<div id='InputOuter'><textarea class='Input'></textarea></div>").AppendTo("#FwOuter");
@@ -483,7 +483,7 @@ textarea.Input {
             int fs = Number.ParseInt(ow  / _wereMetrics.width * _wereMetrics.fontSize);
             jQueryPosition offset = _were.GetOffset();
             _were.Animate(new Dictionary("top", offset.Top + dech, "left", offset.Left + decw,
-                    "width", nw, "height", nh, "font-size", fs-1, "line-height", 1), new Dictionary("duration", 1200, "easing", "easeOutQuad"));
+                    "width", nw, "height", nh, "font-size", fs-1, "line-height", "1em"), new Dictionary("duration", 1200, "easing", "easeOutQuad"));
         }
     }
 }

@@ -168,7 +168,7 @@ button:hover {
     border-radius: 8px;
 }
 #Choosers .Swatch.selected:after {
-    content: '&larr;';
+    content: '\2190';
     position: relative;
     top: -5px;
     right: 7px;
@@ -182,7 +182,7 @@ button:hover {
     opacity: 1.0;
 }
 #Choosers .Swatch:hover:after {
-    content: '&larr;';
+    content: '\2190';
     position: relative;
     top: -5px;
     right: 10px;
@@ -570,8 +570,8 @@ textarea.OnTextCopy {
 		public void DrawWholeWheel(Action fn)
 		{
 			WheelComplete = false;
-			// Integer division: 7 segments gives 51 degrees per piece.
-			var seg = 360 / Wp.Segs;
+			// 7 segments give 51.43 degrees per piece.
+			var seg = 360d / Wp.Segs;
 			Rotated = Wp.InitialRotation;
 			var newWheel = true;
 			_canvas = (Canvas)_canvasEl[0];
@@ -821,12 +821,12 @@ textarea.OnTextCopy {
 			// size.
 			_boxes.Clear();
 			// SlicePadding is 15 minus Segs degrees, trimmed from each side of the arc. For 8
-			// segments the half arc is 22 (integer division), so the lines span 255 to 285
-			// degrees, centred on 270, the top of the canvas.
+			// segments the half arc is 22.5, so the lines span 254.5 to 285.5 degrees, centred
+			// on 270, the top of the canvas.
 			Wp.SlicePadding = 15 - Wp.Segs;
 			// Line height is 1.25 times the font size, truncated: 20px gives 25 and 13px gives 16.
 			_lh = ("" + (_px * 1.25)).ParseInt();
-			var adivs360 = 360 / Wp.Segs / 2;
+			var adivs360 = 360d / Wp.Segs / 2;
 			var angle1 = 270 - adivs360 + Wp.SlicePadding;
 			var angle2 = 270 + adivs360 - Wp.SlicePadding;
 			const int innerPad = 14;
@@ -871,9 +871,9 @@ textarea.OnTextCopy {
 			var h = Wp.Radius - _lh - innerPad;
 			for (; h > Wp.InnerRadius; h -= _lh)
 			{
-				var x1 = Cx - Wp.Pad - 2d - 8d + (int)Math.Cos(angle1.ToRadians()) * h;
-				var y1 = Cy - Wp.Pad - 2d + tweakExtra + (int)Math.Sin(angle1.ToRadians()) * h;
-				var x2 = Cx + (int)Math.Cos(angle2.ToRadians()) * h;
+				var x1 = Cx - Wp.Pad - 2d - 8d + Math.Cos(angle1.ToRadians()) * h;
+				var y1 = Cy - Wp.Pad - 2d + tweakExtra + Math.Sin(angle1.ToRadians()) * h;
+				var x2 = Cx + Math.Cos(angle2.ToRadians()) * h;
 				var piebox = new Cpt(x1, y1 - _lh, x2 - x1 - Wp.Pad - 2d, _lh, h);
 				_boxes.Add(piebox);
 			}
@@ -1409,8 +1409,8 @@ textarea.OnTextCopy {
 		//rad: WheelRad minus innerSpace
 		public List<int> DegToXy(double deg, double rad)
 		{
-			var x = (int)Math.Round(rad * ((int)Math.Cos(deg.ToRadians())));
-			var y = (int)Math.Round(rad * ((int)Math.Sin(deg.ToRadians())));
+			var x = (int)Math.Round(rad * (Math.Cos(deg.ToRadians())));
+			var y = (int)Math.Round(rad * (Math.Sin(deg.ToRadians())));
 			return new List<int>(x, y);
 		}
 
@@ -1421,7 +1421,7 @@ textarea.OnTextCopy {
 		/// </summary>
 		public double XyToDeg(int x, int y)
 		{
-			double seg = 360 / Wp.Segs;
+			double seg = 360d / Wp.Segs;
 			var deg = x.ToAngle(y) + seg / 2 - Rotated;
 			if (deg >= 360)
 			{

@@ -22,10 +22,16 @@ namespace ZendeNex
 
     public static class BendPlugin
     {
-        /// <summary>Bends el's text along a circle of options["radius"] px (the page's CircleType).</summary>
+        /// <summary>Bends el's text along a circle of options["radius"] px (the page's CircleType).
+        /// CircleType measures the letters on screen, so rotated parents (the slice) are unturned meanwhile.</summary>
         public static jQueryObject Bend(this jQueryObject el, Dictionary options)
         {
-            JsBridge.Call(JsBridge.Construct("CircleType", el[0]), "radius", options["radius"]);
+            JsBridge.Literal(@"(function (e, r) {
+    var t = [], p;
+    for (p = e; p; p = p.parentElement) if (p.style.transform) { t.push([p, p.style.transform]); p.style.transform = 'none'; }
+    new CircleType(e).radius(r);
+    t.forEach(function (x) { x[0].style.transform = x[1]; });
+})({0}, {1})", el[0], options["radius"]);
             return el;
         }
     }
