@@ -76,8 +76,6 @@ namespace System.Collections.Generic
                 base[index] = value;
             }
         }
-        // By index, as a script array is walked: setting an item while enumerating is allowed.
-        public new IEnumerator<T> GetEnumerator() { for (var i = 0; i < Count; i++) yield return base[i]; }
     }
 
     public class Dictionary<TKey, TValue> : IDictionary<TKey, TValue>, IDictionary
