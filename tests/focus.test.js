@@ -127,9 +127,10 @@ test('job 11: a window resize redraws the wheel and keeps its data', async () =>
 test('job 8: erase pings with stats and theme, clears the text and rebuilds the wheel', async () => {
   await js(page, () => document.querySelector('#CenterText').old = 1);
   await page.click('#ClearBtn');
+  let erase;
+  while (!([erase] = await pings('EraseFw')).length) await page.waitForTimeout(100);
   await wait(page, () => document.querySelector('#CenterText') && !document.querySelector('#CenterText').old &&
-    document.querySelectorAll('.SegmentNum').length === 12);
-  const [erase] = await pings('EraseFw');
+    document.querySelectorAll('.SegmentNum').length === 12 && !document.querySelector('.piebox'));
   assert.deepStrictEqual([erase.stats.segs, erase.theme], [12, 'Rose']);
   assert.deepStrictEqual(await js(page, () => [document.querySelectorAll('.piebox, .WereBox').length,
     document.querySelector('#CenterText').textContent]), [0, 'Click here to start']);
@@ -156,6 +157,7 @@ test('job 7: the spokes selector rebuilds the wheel with that count, text kept',
   await type(p, 'second thanks');
   await type(p, null, 'Escape');
   await wait(p, () => document.querySelector('#Piece1').textContent === '2secondthanks' && !jQuery(':animated').length);
+  await p.waitForTimeout(1500); // the hearts' flight ends before the wheel is rebuilt
   await p.selectOption('#SegWidget', '7');
   await type(p, null, 'Escape'); // the next empty slice opens by itself
   assert.deepStrictEqual(await js(p, () => [document.querySelectorAll('.SegmentNum').length,
