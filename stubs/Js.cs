@@ -21,23 +21,18 @@ namespace System.Html
         [JSImport("global", M)] public static partial JSObject Global();
         [JSImport("get", M)] [return: JSMarshalAs<JSType.Any>] private static partial object RawGet(JSObject o, string k);
         [JSImport("set", M)] private static partial void RawSet(JSObject o, string k, [JSMarshalAs<JSType.Any>] object v);
-        [JSImport("del", M)] public static partial void Del(JSObject o, string k);
-        [JSImport("has", M)] public static partial bool Has(JSObject o, string k);
         [JSImport("call", M)] [return: JSMarshalAs<JSType.Any>] private static partial object RawCall(JSObject o, string m, [JSMarshalAs<JSType.Array<JSType.Any>>] object[] args);
         [JSImport("callPath", M)] [return: JSMarshalAs<JSType.Any>] private static partial object RawCallPath(string path, [JSMarshalAs<JSType.Array<JSType.Any>>] object[] args);
         [JSImport("construct", M)] private static partial JSObject RawConstruct(string path, [JSMarshalAs<JSType.Array<JSType.Any>>] object[] args);
         [JSImport("newObject", M)] public static partial JSObject NewObject();
         [JSImport("newArray", M)] public static partial JSObject NewArray();
         [JSImport("push", M)] private static partial void RawPush(JSObject a, [JSMarshalAs<JSType.Any>] object v);
-        [JSImport("length", M)] public static partial int Length(JSObject a);
-        [JSImport("at", M)] [return: JSMarshalAs<JSType.Any>] private static partial object RawAt(JSObject a, int i);
         [JSImport("keys", M)] public static partial string[] Keys(JSObject o);
         [JSImport("fn", M)] private static partial JSObject Fn([JSMarshalAs<JSType.Function<JSType.Object>>] Action<JSObject> cb);
         [JSImport("kind", M)] public static partial string Kind([JSMarshalAs<JSType.Any>] object v);
         [JSImport("literal", M)] [return: JSMarshalAs<JSType.Any>] private static partial object RawLiteral(string code, [JSMarshalAs<JSType.Array<JSType.Any>>] object[] args);
         [JSImport("evaluate", M)] [return: JSMarshalAs<JSType.Any>] private static partial object RawEval(string code);
         [JSImport("toJson", M)] public static partial string ToJson([JSMarshalAs<JSType.Any>] object v);
-        [JSImport("same", M)] public static partial bool Same(JSObject a, JSObject b);
 
         /// <summary>The `this` of the JS call now running a C# callback (jQuery.This).</summary>
         public static object This;
@@ -55,12 +50,6 @@ namespace System.Html
         public static object Literal(string code, params object[] args) => FromJs(RawLiteral(code, ToJsArgs(args)));
         public static object Eval(string code) => FromJs(RawEval(code));
         public static JSObject GlobalObj(string name) => (JSObject)RawGet(Global(), name);
-        public static object[] ToArray(JSObject a)
-        {
-            var r = new object[Length(a)];
-            for (int i = 0; i < r.Length; i++) r[i] = FromJs(RawAt(a, i));
-            return r;
-        }
 
         static object[] ToJsArgs(object[] args)
         {

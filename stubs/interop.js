@@ -13,16 +13,12 @@ function resolve(path) {
 }
 export function get(o, k) { return o == null ? undefined : out(o[k]); }
 export function set(o, k, v) { o[k] = un(v); }
-export function del(o, k) { delete o[k]; }
-export function has(o, k) { return o != null && k in Object(o); }
 export function call(o, m, args) { return out(o[m].apply(o, unAll(args))); }
 export function callPath(path, args) { const [owner, f] = resolve(path); return out(f.apply(owner, unAll(args))); }
 export function construct(path, args) { const [, f] = resolve(path); return new f(...unAll(args)); }
 export function newObject() { return {}; }
 export function newArray() { return []; }
 export function push(a, v) { a.push(un(v)); }
-export function length(a) { return a.length; }
-export function at(a, i) { return out(a[i]); }
 export function keys(o) { return Object.keys(o); }
 export function fn(cb) { return { __fn: function (...a) { const c = { args: a.map(out), self: out(this), ret: undefined }; cb(c); return un(c.ret); } }; }
 export function kind(v) {
@@ -44,8 +40,6 @@ export function literal(code, args) {
 }
 export function evaluate(code) { return out((0, eval)(code)); }
 export function toJson(v) { return JSON.stringify(v); }
-export function fromJson(s) { return JSON.parse(s); }
-export function same(a, b) { return a === b; }
 // The code was written for jQuery before 3.5, which expanded self-closed tags such as
 // `<canvas .../>`; jQuery's upgrade guide restores that with this prefilter.
 if (globalThis.jQuery) jQuery.htmlPrefilter = h => h.replace(/<(?!area|br|col|embed|hr|img|input|link|meta|param)(([a-z][^\/\0>\x20\t\r\n\f]*)[^>]*)\/>/gi, '<$1></$2>');

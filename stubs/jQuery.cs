@@ -31,11 +31,8 @@ namespace jQueryApi
         public void StopImmediatePropagation() => JsBridge.Call(Js, "stopImmediatePropagation");
     }
 
-    public class jQueryXmlHttpRequest : IJsWrapper
-    {
-        public JSObject Js { get; }
-        public jQueryXmlHttpRequest(JSObject js) { Js = js; }
-    }
+    /// <summary>The request object; it stays on the JS side (it is a thenable, which would cross as a task).</summary>
+    public class jQueryXmlHttpRequest { }
 
     public class jQueryAjaxOptions
     {

@@ -28,7 +28,7 @@ namespace TuneUp {
 		public List<TuStep> steps = new List<TuStep>();
 
 		/// <summary>
-		/// These extern overloads let script callers use Start(), Next(), Finished() and Save()
+		/// These overloads let script callers use Start(), Next(), Finished() and Save()
 		/// without an event argument.
 		/// </summary>
 		[AlternateSignature]
