@@ -31,9 +31,7 @@ namespace System.Collections
         }
 
         public void Add(string key, object value) => this[key] = value;
-        public bool ContainsKey(string key) => _items.Contains(key);
         public void Remove(string key) => _items.Remove(key);
-        public int Count => _items.Count;
         public Generic.List<string> Keys
         {
             get { var r = new Generic.List<string>(); foreach (string k in _items.Keys) r.Add(k); return r; }
@@ -78,7 +76,7 @@ namespace System.Collections.Generic
         }
     }
 
-    public class Dictionary<TKey, TValue> : IDictionary<TKey, TValue>, IDictionary
+    public class Dictionary<TKey, TValue> : IDictionary
     {
         readonly OrderedDictionary _items = new OrderedDictionary();
 
@@ -88,18 +86,10 @@ namespace System.Collections.Generic
             set => _items[key] = value;
         }
         public ICollection<TKey> Keys { get { var r = new List<TKey>(); foreach (TKey k in _items.Keys) r.Add(k); return r; } }
-        public ICollection<TValue> Values { get { var r = new List<TValue>(); foreach (TValue v in _items.Values) r.Add(v); return r; } }
         public int Count => _items.Count;
-        public bool IsReadOnly => false;
         public void Add(TKey key, TValue value) => _items[key] = value;
-        public void Add(KeyValuePair<TKey, TValue> item) => _items[item.Key] = item.Value;
-        public void Clear() => _items.Clear();
-        public bool Contains(KeyValuePair<TKey, TValue> item) => ContainsKey(item.Key);
         public bool ContainsKey(TKey key) => _items.Contains(key);
-        public void CopyTo(KeyValuePair<TKey, TValue>[] array, int arrayIndex) { foreach (var kv in this) array[arrayIndex++] = kv; }
         public bool Remove(TKey key) { bool had = _items.Contains(key); _items.Remove(key); return had; }
-        public bool Remove(KeyValuePair<TKey, TValue> item) => Remove(item.Key);
-        public bool TryGetValue(TKey key, out TValue value) { value = this[key]; return _items.Contains(key); }
         public IEnumerator<KeyValuePair<TKey, TValue>> GetEnumerator()
         {
             foreach (DictionaryEntry e in _items) yield return new KeyValuePair<TKey, TValue>((TKey)e.Key, (TValue)e.Value);
@@ -110,6 +100,8 @@ namespace System.Collections.Generic
         ICollection IDictionary.Keys => _items.Keys;
         ICollection IDictionary.Values => _items.Values;
         bool IDictionary.IsFixedSize => false;
+        bool IDictionary.IsReadOnly => false;
+        void IDictionary.Clear() => _items.Clear();
         void IDictionary.Add(object key, object value) => _items[key] = value;
         bool IDictionary.Contains(object key) => _items.Contains(key);
         void IDictionary.Remove(object key) => _items.Remove(key);

@@ -23,7 +23,6 @@ namespace System.Html
         [JSImport("set", M)] private static partial void RawSet(JSObject o, string k, [JSMarshalAs<JSType.Any>] object v);
         [JSImport("call", M)] [return: JSMarshalAs<JSType.Any>] private static partial object RawCall(JSObject o, string m, [JSMarshalAs<JSType.Array<JSType.Any>>] object[] args);
         [JSImport("callPath", M)] [return: JSMarshalAs<JSType.Any>] private static partial object RawCallPath(string path, [JSMarshalAs<JSType.Array<JSType.Any>>] object[] args);
-        [JSImport("construct", M)] private static partial JSObject RawConstruct(string path, [JSMarshalAs<JSType.Array<JSType.Any>>] object[] args);
         [JSImport("newObject", M)] public static partial JSObject NewObject();
         [JSImport("newArray", M)] public static partial JSObject NewArray();
         [JSImport("push", M)] private static partial void RawPush(JSObject a, [JSMarshalAs<JSType.Any>] object v);
@@ -44,9 +43,7 @@ namespace System.Html
         public static T Call<T>(JSObject o, string m, params object[] args) => (T)FromJs(RawCall(o, m, ToJsArgs(args)), typeof(T));
         /// <summary>Calls a global function by its dotted path ("jQuery", "jQuery.ajax", "Date.now"),
         /// with `this` its owner. JS functions never cross to C# as values (they come back null).</summary>
-        public static object CallPath(string path, params object[] args) => FromJs(RawCallPath(path, ToJsArgs(args)));
         public static T CallPath<T>(string path, params object[] args) => (T)FromJs(RawCallPath(path, ToJsArgs(args)), typeof(T));
-        public static JSObject Construct(string path, params object[] args) => RawConstruct(path, ToJsArgs(args));
         public static object Literal(string code, params object[] args) => FromJs(RawLiteral(code, ToJsArgs(args)));
         public static object Eval(string code) => FromJs(RawEval(code));
         public static JSObject GlobalObj(string name) => (JSObject)RawGet(Global(), name);

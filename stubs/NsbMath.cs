@@ -102,13 +102,14 @@ namespace NsbMath
             _color = color;
         }
 
-        /// <summary>Centres text on the arc from startDeg to endDeg (canvas degrees, clockwise from
-        /// 3 o'clock) with its baseline on radius, letters upright outward, read clockwise.</summary>
+        /// <summary>Centres text on the arc from startDeg to endDeg (degrees clockwise from 12 o'clock,
+        /// as its caller counts slices) with its baseline on radius, letters upright outward, read
+        /// clockwise.</summary>
         public void PrintLine(string text, double startDeg, double endDeg, int radius)
         {
             _ctx.font = _fontSize + "px sans-serif";
             _ctx.fillStyle = _color;
-            var a = ((startDeg + endDeg) / 2).ToRadians() - _ctx.measureText(text) / radius / 2;
+            var a = ((startDeg + endDeg) / 2 - 90).ToRadians() - _ctx.measureText(text) / radius / 2;
             foreach (var c in text)
             {
                 var half = _ctx.measureText(c.ToString()) / radius / 2;

@@ -14,6 +14,7 @@ namespace ZendeNex
 
     public static class PxUser
     {
+        public static bool IsSignedIn() => false;
         public static string TopSession() => null;
         public static void TryLogin(Action<bool> fn) => fn(false);
     }

@@ -15,7 +15,6 @@ export function get(o, k) { return o == null ? undefined : out(o[k]); }
 export function set(o, k, v) { o[k] = un(v); }
 export function call(o, m, args) { return out(o[m].apply(o, unAll(args))); }
 export function callPath(path, args) { const [owner, f] = resolve(path); return out(f.apply(owner, unAll(args))); }
-export function construct(path, args) { const [, f] = resolve(path); return new f(...unAll(args)); }
 export function newObject() { return {}; }
 export function newArray() { return []; }
 export function push(a, v) { a.push(un(v)); }

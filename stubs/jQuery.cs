@@ -28,7 +28,6 @@ namespace jQueryApi
         public Element Target => JsBridge.Get<Element>(Js, "target");
         public void PreventDefault() => JsBridge.Call(Js, "preventDefault");
         public void StopPropagation() => JsBridge.Call(Js, "stopPropagation");
-        public void StopImmediatePropagation() => JsBridge.Call(Js, "stopImmediatePropagation");
     }
 
     /// <summary>The request object; it stays on the JS side (it is a thenable, which would cross as a task).</summary>
@@ -120,7 +119,7 @@ namespace jQueryApi
         }
     }
 
-    public partial class jQueryObject : IJsWrapper, IEnumerable
+    public partial class jQueryObject : IJsWrapper
     {
         public JSObject Js { get; }
         public jQueryObject(JSObject js) { Js = js; }
@@ -136,7 +135,6 @@ namespace jQueryApi
             for (int i = 0; i < r.Length; i++) r[i] = this[i];
             return r;
         }
-        public IEnumerator GetEnumerator() => GetElements().GetEnumerator();
         public T Plugin<T>() where T : class => (T)(object)this;
 
         public jQueryObject AddClass(string c) => J("addClass", c);

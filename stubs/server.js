@@ -1,5 +1,6 @@
 // Stand-in for the site's PHP/SQL server: serves the published pages and the npm files they load,
-// records pings (sql.myping.php) and keeps topics and things (sql.storage.php) in one JSON file.
+// records pings (sql.myping.php) and keeps topics (shared, or per browser) and things
+// (sql.storage.php) in one JSON file.
 // Usage: node stubs/server.js [port]   (port 0 = any free port)
 'use strict';
 const http = require('http'), fs = require('fs'), path = require('path'), url = require('url');
@@ -68,10 +69,12 @@ function ping(body, res) {
 function storage(body, res) {
   let q;
   try { q = JSON.parse(body); } catch (e) { return send(res, 400, { ok: false, error: 'bad json' }); }
+  // A topic sent with a browser id is kept for that browser alone.
+  const key = q && q.browser ? q.browser + ' ' + q.topic : q && q.topic;
   switch (q && q.op) {
-    case 'save': db.topics[q.topic] = q.data === undefined ? null : q.data; persist(); return send(res, 200, { ok: true });
-    case 'load': return send(res, 200, { ok: true, data: q.topic in db.topics ? db.topics[q.topic] : null });
-    case 'remove': delete db.topics[q.topic]; persist(); return send(res, 200, { ok: true });
+    case 'save': db.topics[key] = q.data === undefined ? null : q.data; persist(); return send(res, 200, { ok: true });
+    case 'load': return send(res, 200, { ok: true, data: key in db.topics ? db.topics[key] : null });
+    case 'remove': delete db.topics[key]; persist(); return send(res, 200, { ok: true });
     case 'store': db.things.push(q.thing); persist(); return send(res, 200, { ok: true, id: db.things.length });
     default: return send(res, 400, { ok: false, error: 'unknown op' });
   }
@@ -91,8 +94,6 @@ const server = http.createServer((req, res) => {
     });
     return;
   }
-  if (pathname === '/__pings') return send(res, 200, db.pings);
-  if (pathname === '/__store') return send(res, 200, { topics: db.topics, things: db.things });
   if (pathname.split('/').includes('..')) return send(res, 404, 'not found', 'text/plain');
   if (pathname.startsWith('/node_modules/')) {
     const pkg = pathname.split('/')[2];

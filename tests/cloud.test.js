@@ -157,5 +157,16 @@ test('deleting an item of a named grid saves that grid without asking its name',
   while ((await grids(s)).dreams.items.length > 1) await page.waitForTimeout(50);
   assert.deepStrictEqual(await texts(page, '#CurrentGrid label.items'), ['items in current grid "dreams"']);
   assert.deepStrictEqual(page.answers, []);
+  // A saved grid keeps its own items when the cloud is refilled, saved as another grid, or loaded anew.
+  await page.click('#MyPopEditor button:has-text("erase the cloud")');
+  await add(page, ['sun', 'sea']);
+  await myVisions(page);
+  page.answers = ['summer'];
+  await page.click('#MyPopEditor button:has-text("save this grid")');
+  while (!(await grids(s)).summer) await page.waitForTimeout(50);
+  await myVisions(page);
+  await page.click('#LoadGrid li:has-text("dreams")');
+  await page.waitForFunction(() => document.querySelectorAll('.GridCloudItem').length === 1);
+  assert.deepStrictEqual([await words(page), (await grids(s)).summer.items], [['peace'], ['sun', 'sea']]);
   assertNoErrors(page);
 });

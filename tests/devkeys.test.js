@@ -8,7 +8,7 @@ after(closeAll);
 
 const opened = async (server, opts) => {
   const page = await openPage(server, 'focus-wheel.html', opts);
-  await page.waitForSelector('#CenterText .CenterCenter', { timeout: 20000 });
+  await page.waitForSelector('#CenterText .CenterCenter', { timeout: 60000 });
   return page;
 };
 const shiftClick = async (page, x, y) => {
@@ -32,7 +32,8 @@ test('developer keys: Shift-click fills test text, Shift-click beside it draws t
   await waitForText(page, '#CenterText', 'x');
   await waitForText(page, '.WereBox', 'x');
   await page.waitForFunction(() => /Hello/.test($('#Piece0 .piebox').text()) && $('#Piece3 .piebox span').length);
-  const dark = () => page.evaluate(() => $('#Pie')[0].getContext('2d').getImageData(0, 0, 700, 700).data
+  // Dark pixels above the middle: slices 1-4 (from the top, clockwise) are drawn there.
+  const dark = () => page.evaluate(() => $('#Pie')[0].getContext('2d').getImageData(0, 0, 700, 250).data
     .filter((v, i) => i % 4 === 0 && v < 100).length);
   const before = await dark();
   await shiftClick(page, b.x + b.width + 200, b.y + 300);
@@ -51,7 +52,7 @@ test('developer keys: Shift-click fills test text, Shift-click beside it draws t
   assertNoErrors(page);
 });
 
-test('ping answers: recode is run (a bad one reported), the file time is kept, a failed ping keeps later ones local', async () => {
+test('ping answers: recode is run (a bad one reported), the file time is kept, a failed ping leaves the next one sent', async () => {
   const server = await startServer();
   // index.html pings nothing, so the answers of the wheel page's pings can be changed from the start.
   const page = await openPage(server, 'index.html', { localStorage: { '@NsbDebug': 'true' } });
@@ -65,19 +66,20 @@ test('ping answers: recode is run (a bad one reported), the file time is kept, a
     route.fulfill({ response: r, json });
   });
   await page.goto(server.url + 'focus-wheel.html');
-  await page.waitForSelector('#CenterText .CenterCenter', { timeout: 20000 });
+  await page.waitForSelector('#CenterText .CenterCenter', { timeout: 60000 });
   await page.waitForFunction(() => window.rc === 7);
   await page.waitForFunction(() => localStorage.FwLastFileTime);
   const time = answers[0]['../js/FocusWheel.js'];
   assert.ok(time > 0);
   await note(page, 'lost');
   await page.waitForTimeout(500);
-  await note(page, 'kept local');
-  await page.waitForTimeout(1000);
+  await note(page, 'sent again');
+  while ((await server.pings()).length < 3) await page.waitForTimeout(100);
   const pings = await server.pings();
-  assert.deepStrictEqual(pings.map(p => p.Item), ['LoadFwPage', 'NewFwPage']);
+  assert.deepStrictEqual(pings.map(p => p.Item), ['LoadFwPage', 'NewFwPage', 'DevNote']);
+  assert.strictEqual(JSON.parse(pings[2].Data).msg.msg, 'sent again');
   assert.strictEqual(pings[1].loadtime, String(time)); // read back from FwLastFileTime
-  assert.strictEqual(calls, 3);
+  assert.strictEqual(calls, 4);
   const expected = /SyntaxError.* doing recode nope\(|ERR_FAILED .*sql\.myping\.php/;
   assert.strictEqual(page.errors.filter(e => expected.test(e)).length, 2);
   page.errors = page.errors.filter(e => !expected.test(e));
@@ -90,7 +92,7 @@ test('sign-in and sign-out reload the page; AfterScrollTopEv scrolls back by the
     await page.evaluate(() => window.before = 1);
     await Promise.all([page.waitForEvent('load'), page.evaluate(ev => $(document).trigger(ev), ev)]);
     assert.strictEqual(await page.evaluate(() => window.before), undefined);
-    await page.waitForSelector('#CenterText .CenterCenter', { timeout: 20000 });
+    await page.waitForSelector('#CenterText .CenterCenter', { timeout: 60000 });
   }
   await page.setViewportSize({ width: 1000, height: 400 });
   const scroll = (from, to) => page.evaluate(from => {

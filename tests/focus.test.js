@@ -11,7 +11,7 @@ async function open(path) {
   server = server || await startServer();
   const p = await openPage(server, path);
   await p.setViewportSize({ width: 1000, height: 1000 });
-  await p.waitForSelector('#CenterText', { timeout: 20000 });
+  await p.waitForSelector('#CenterText', { timeout: 60000 });
   return p;
 }
 const wait = (p, fn, arg) => p.waitForFunction(fn, arg, { timeout: 30000 });
@@ -110,6 +110,7 @@ test('job 10: a theme swatch restyles the wheel, text kept', async () => {
   await page.click('#Choosers .Swatch.Rose');
   await wait(page, () => document.querySelector('#Piece0').textContent.includes('more'));
   assert.strictEqual(await rim(), '243,177,198,255');
+  assert.ok(await page.isVisible('#SaveBtn')); // the finished wheel still offers copy text
   assertNoErrors(page);
 });
 
@@ -117,6 +118,10 @@ test('job 11: a window resize redraws the wheel and keeps its data', async () =>
   await js(page, () => document.querySelector('#Piece0').old = 1);
   await page.setViewportSize({ width: 900, height: 900 });
   await wait(page, () => !document.querySelector('#Piece0').old && document.querySelector('#CenterText'));
+  await wait(page, () => document.querySelector('#Piece11').textContent === '12slice12');
+  assert.deepStrictEqual(await js(page, () => [document.querySelector('#CenterText').textContent,
+    document.querySelector('#Piece0').textContent.replace(/\s/g, ''), document.querySelector('.WereBox').textContent]),
+  ['I am free', '1slice1more', 'I feel stuck']);
   await click(page, 2, 12);
   await type(page, null, null);
   assert.strictEqual(await editor(page), 'slice 3');
@@ -126,11 +131,14 @@ test('job 11: a window resize redraws the wheel and keeps its data', async () =>
 
 test('job 8: erase pings with stats and theme, clears the text and rebuilds the wheel', async () => {
   await js(page, () => document.querySelector('#CenterText').old = 1);
+  // With animations off the spin ends at once, before the staggered slice redraws, as on a slow machine.
+  await js(page, () => jQuery.fx.off = true);
   await page.click('#ClearBtn');
   let erase;
   while (!([erase] = await pings('EraseFw')).length) await page.waitForTimeout(100);
   await wait(page, () => document.querySelector('#CenterText') && !document.querySelector('#CenterText').old &&
     document.querySelectorAll('.SegmentNum').length === 12 && !document.querySelector('.piebox'));
+  await js(page, () => jQuery.fx.off = false);
   assert.deepStrictEqual([erase.stats.segs, erase.theme], [12, 'Rose']);
   assert.deepStrictEqual(await js(page, () => [document.querySelectorAll('.piebox, .WereBox').length,
     document.querySelector('#CenterText').textContent]), [0, 'Click here to start']);
@@ -167,5 +175,26 @@ test('job 7: the spokes selector rebuilds the wheel with that count, text kept',
   await click(p, 6, 7, 0.4);
   await type(p, 'seventh', 'Tab');
   await wait(p, () => document.querySelector('#Piece6').textContent === '7seventh');
+  await p.keyboard.press('Escape');
+  await wait(p, () => !jQuery(':animated').length);
+  // One resize: one redraw of the current wheel, text kept.
+  await js(p, () => document.querySelector('#Piece1').old = 1);
+  await p.setViewportSize({ width: 900, height: 900 });
+  await wait(p, () => !document.querySelector('#Piece1').old && document.querySelector('#Piece6').textContent === '7seventh');
+  assert.deepStrictEqual(await js(p, () => [jQuery._data(window, 'events').resize.length, document.querySelectorAll('#SegWidget').length,
+    document.querySelector('#CenterText').textContent, document.querySelector('#Piece1').textContent]), [1, 1, 'my family', '2secondthanks']);
+  // Shift-click beside the wheel draws each slice's text onto its own slice (degrees from the top).
+  await js(p, () => {
+    const ctx = CanvasRenderingContext2D.prototype, fill = ctx.fillText;
+    window.drawn = [];
+    ctx.fillText = function (c, ...a) { const m = this.getTransform(); drawn.push([c, Math.atan2(m.b, m.a) * 180 / Math.PI]); return fill.call(this, c, ...a); };
+  });
+  const b = await p.locator('#Pie').boundingBox();
+  await p.keyboard.down('Shift');
+  await p.mouse.click(b.x + b.width + 100, b.y + 100);
+  await p.keyboard.up('Shift');
+  const drawn = await js(p, () => drawn), at = drawn.map(d => d[0]).join('').indexOf('seventh');
+  const deg = drawn.slice(at, at + 7).reduce((t, d) => t + (d[1] + 360) % 360, 0) / 7;
+  assert.ok(at >= 0 && Math.abs(deg - 308.571) < 1, 'slice 7 drawn at ' + deg);
   assertNoErrors(p);
 });

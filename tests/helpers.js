@@ -34,11 +34,20 @@ async function startServer() {
   const dir = fs.mkdtempSync(path.join(os.tmpdir(), 'fw-'));
   dirs.push(dir);
   const server = { dataFile: path.join(dir, 'store.json') };
-  const get = async p => (await fetch(server.url + p)).json();
+  // The server's data file, as it wrote it last (read again when caught half written).
+  const data = (tries = 100) => {
+    try {
+      return fs.existsSync(server.dataFile) ? JSON.parse(fs.readFileSync(server.dataFile, 'utf8'))
+        : { topics: {}, things: [], pings: [] };
+    } catch (e) {
+      if (e instanceof SyntaxError && tries > 0) return data(tries - 1);
+      throw e;
+    }
+  };
   Object.assign(server, await launch(server.dataFile), {
     async stop() { await kill(server.proc); servers.delete(server); },
-    pings: () => get('__pings'),
-    store: () => get('__store'),
+    pings: () => data().pings,
+    store: () => data(),
     async restart() {
       await server.stop();
       Object.assign(server, await launch(server.dataFile));

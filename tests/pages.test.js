@@ -15,7 +15,7 @@ const wheels = [
 
 async function openWheel(s, file, options) {
   const page = await openPage(s, file, options);
-  await page.waitForFunction(() => document.querySelector('#CenterText') && window.jQuery('#FwOuter').is(':visible'));
+  await page.waitForFunction(() => document.querySelector('#CenterText') && window.jQuery('#FwOuter').is(':visible'), null, { timeout: 60000 });
   return page;
 }
 

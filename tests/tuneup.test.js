@@ -10,7 +10,9 @@ const TOPIC = '/PnxTools/QuickElevator';
 const NAMES = ['create your vision cloud', 'appreciation - the golden goose that gives',
   "clear out the cobwebs using ho'oponopono", 'find your true yes right now',
   'your play elevator has arrived at your floor'];
-const tu = async s => (await s.store()).topics[TOPIC];
+// The session a page's browser keeps on the server (topics with a browser id are keyed by it).
+const browserId = page => page.evaluate(() => JSON.parse(localStorage['@BrowserId']).value.id);
+const tu = async (s, page) => (await s.store()).topics[(await browserId(page)) + ' ' + TOPIC];
 const seen = async (page, num, name) => {
   await waitForText(page, '#TuWidget .stepNum', num, 20000);
   await waitForText(page, '#TuWidget .stepName', name);
@@ -19,9 +21,10 @@ const seen = async (page, num, name) => {
 // Opens a page inside a session stored on the server as it was, step names and progress only.
 async function resume(s, path, data) {
   data.steps = NAMES.map((name, i) => Object.assign({ name, isDone: true, isStarted: true }, data.steps[i]));
-  await fetch(s.url + 'nsb/base/App/sql.storage.php', { method: 'POST',
-    body: JSON.stringify({ op: 'save', topic: TOPIC, data: Object.assign({ started: true, topic: TOPIC }, data) }) });
-  return openPage(s, path, { sessionStorage: { PnxTuneUp: JSON.stringify({ type: 'System.String', value: TOPIC }) } });
+  await fetch(s.url + 'nsb/base/App/sql.storage.php', { method: 'POST', body: JSON.stringify({ op: 'save',
+    topic: TOPIC, browser: 'b1', data: Object.assign({ started: true, topic: TOPIC }, data) }) });
+  return openPage(s, path, { sessionStorage: { PnxTuneUp: JSON.stringify({ type: 'System.String', value: TOPIC }) },
+    localStorage: { '@BrowserId': JSON.stringify({ type: 'ZendeNex.MachineContainer.BrowserType', value: { id: 'b1' } }) } });
 }
 
 async function cloud(page) {
@@ -81,7 +84,7 @@ test('job 17: a session runs its steps in order across the pages', async () => {
   await next(page);
   await page.waitForURL(/index/);
   await seen(page, '♥', NAMES[4]);
-  const d = await tu(s);
+  const d = await tu(s, page);
   assert.deepStrictEqual([d.step, d.done, d.grid.items.length], [4, true, 5]);
   assert.deepStrictEqual(d.steps.map(x => [x.isDone, x.isSkipped, !!x.savedWheel]),
     [[true, false, false], [true, false, true], [true, false, true], [true, false, true], [true, false, false]]);
@@ -107,11 +110,11 @@ test('job 18: step details list, skip, show/hide time, jump back, quit', async (
   await waitForText(page, '.tuTime', 'of est 2–5 min');
   await page.click('#StepList .checkMark.red');
   await seen(page, '1', NAMES[0]);
-  assert.deepStrictEqual((await tu(s)).steps.map(x => x.isSkipped), [true, false, false, false, false]);
+  assert.deepStrictEqual((await tu(s, page)).steps.map(x => x.isSkipped), [true, false, false, false, false]);
   await page.click('#TuDetailsBtn');
   await page.click('.quitBtn');
   await page.waitForSelector('#TuStartBtn', { timeout: 20000 });
-  assert.strictEqual(await tu(s), undefined);
+  assert.strictEqual(await tu(s, page), undefined);
   assert.strictEqual(await page.evaluate(() => sessionStorage.PnxTuneUp), undefined);
   assertNoErrors(page);
 });
@@ -123,7 +126,7 @@ test('a reload resumes the stored session with new step texts, its progress and 
   await seen(page, '2', NAMES[1]);
   await waitForText(page, '#TuWidget .instructions', 'Pick a subject');
   await waitForText(page, '#CenterText', 'sun', 20000);
-  const d = await tu(s);
+  const d = await tu(s, page);
   assert.deepStrictEqual([d.steps[0].isDone, d.steps[0].text.slice(0, 8), d.steps[1].visitCount], [true, 'Click on', 2]);
   assert.ok(!await page.isVisible('#TuNextBtn'));
   assertNoErrors(page);
@@ -137,9 +140,51 @@ test('once done, a redone skipped step leads to the final step, whose next ends 
   await next(page);
   await page.waitForURL(/index/);
   await seen(page, '♥', NAMES[4]);
-  assert.strictEqual((await tu(s)).steps[0].isSkipped, false);
+  assert.strictEqual((await tu(s, page)).steps[0].isSkipped, false);
   await next(page);
   await page.waitForSelector('#TuStartBtn', { timeout: 20000 });
-  assert.strictEqual(await tu(s), undefined);
+  assert.strictEqual(await tu(s, page), undefined);
   assertNoErrors(page);
+});
+
+test('a finish belongs to its own step: a reload keeps a done step\'s time, and marks no later step', async () => {
+  const s = await startServer();
+  const now = Date.now(), stop = (now - 50000) | 0; // the page's times are 32-bit
+  const page = await resume(s, 'appreciation.html', { step: 1, steps: [{}, { visitCount: 1, startTime: (now - 60000) | 0,
+    stopTime: stop, savedWheel: { were: ' ', yatta: 'sun', segs: ['a', 'b', 'c', 'd', 'e'] } }, { isDone: false, isStarted: false }] });
+  await seen(page, '2', NAMES[1]);
+  await page.evaluate(() => jQuery(document).on('PnxWheelFinishEv', () => window.finished = 1));
+  await page.waitForFunction(() => window.finished, null, { timeout: 20000 }); // the saved wheel replays its finish
+  await page.waitForTimeout(1500); // the shown time ticks each second
+  assert.match(await page.textContent('.tuTime'), /^0:10 of/);
+  assert.strictEqual((await tu(s, page)).steps[1].stopTime, stop);
+  // Next at once, while the next page is slow to come: the old wheel's finish lands before it does.
+  await page.route('**/hooponopono.html', async r => { await new Promise(f => setTimeout(f, 8000)); r.continue(); });
+  await page.reload();
+  await next(page);
+  await page.waitForURL(/hooponopono/, { timeout: 30000 });
+  await seen(page, '3', NAMES[2]);
+  const d = await tu(s, page);
+  assert.deepStrictEqual([d.step, d.steps[2].isDone, d.steps[1].stopTime], [2, false, stop]);
+  assert.ok(!await page.isVisible('#TuNextBtn'));
+  assertNoErrors(page);
+});
+
+test('two browsers keep a session each', async () => {
+  const s = await startServer();
+  const a = await openPage(s, 'index.html');
+  await a.click('#TuStartBtn', { timeout: 20000 });
+  await a.waitForURL(/appreciation/);
+  await a.click('#TuDetailsBtn', { timeout: 20000 });
+  await a.click('.skipBtn');
+  await seen(a, '2', NAMES[1]);
+  const b = await openPage(s, 'index.html');
+  await b.click('#TuStartBtn', { timeout: 20000 });
+  await b.waitForURL(/appreciation/);
+  await seen(b, '1', NAMES[0]);
+  await a.reload();
+  await seen(a, '2', NAMES[1]);
+  assert.deepStrictEqual([(await tu(s, a)).step, (await tu(s, b)).step], [1, 0]);
+  assertNoErrors(a);
+  assertNoErrors(b);
 });

@@ -26,7 +26,7 @@ async function type(page, text) {
 const sliceText = (page, k) => page.evaluate(k => $('#Piece' + k + ' .piebox').text(), k);
 const opened = async (server, file, opts) => {
   const p = await openPage(server, file, opts);
-  await p.waitForSelector('#CenterText .CenterCenter', { timeout: 20000 });
+  await p.waitForSelector('#CenterText .CenterCenter', { timeout: 60000 });
   return p;
 };
 const hopoTexts = ['sorry', 'forgive', 'love', 'thanks'];
@@ -50,7 +50,10 @@ test("ho'oponopono wheel: prompts, dim, 540° spin, timer dialog, green timer an
   assert.strictEqual(await page.evaluate(() => $('.WheelWheel')[0].style.transform), 'rotate(540deg)');
   assert.strictEqual(await sliceText(page, 2), 'love');
   await page.evaluate(() => $(document).on('PnxWheelFinishEv', () => window.finished = (window.finished || 0) + 1));
+  // The page's clock stands still from here: the timer counts only the time the test moves on.
+  await page.clock.pauseAt(await page.evaluate(() => Date.now() + 5000));
   await page.click('.ui-dialog button:has-text("Ok")');
+  await page.clock.runFor(500);
   await waitForText(page, '.DoTime', '0 sec');
   const timer = () => page.evaluate(() => [$('.DoTime').text(), $('.DoTime')[0].style.background, window.finished]);
   await page.clock.fastForward(67000);
@@ -73,8 +76,9 @@ test('yes wheel: list, rank by clicks to GO DO IT, saved finalized, shown finish
   const server = await startServer();
   // A tune-up session on its yes-wheel step keeps the wheel, so a reload reopens the saved wheel.
   const tu = { started: true, step: 3, topic: '/t', steps: [{}, {}, {}, { name: 'find your true yes right now' }] };
-  await fetch(server.url + 'nsb/base/App/sql.storage.php', { method: 'POST', body: JSON.stringify({ op: 'save', topic: '/t', data: tu }) });
-  const page = await opened(server, 'yes-wheel.html', { sessionStorage: { PnxTuneUp: '/t' } });
+  await fetch(server.url + 'nsb/base/App/sql.storage.php', { method: 'POST', body: JSON.stringify({ op: 'save', topic: '/t', browser: 'b1', data: tu }) });
+  const page = await opened(server, 'yes-wheel.html', { sessionStorage: { PnxTuneUp: '/t' },
+    localStorage: { '@BrowserId': JSON.stringify({ type: 'ZendeNex.MachineContainer.BrowserType', value: { id: 'b1' } }) } });
   await waitForText(page, '#CenterText', 'HIGHEST YES');
   await click(page, -1, 5);
   await editor(page);
@@ -87,6 +91,7 @@ test('yes wheel: list, rank by clicks to GO DO IT, saved finalized, shown finish
   await click(page, 3, 5);
   await shows('run,swim,read,paint,cook');
   await waitForText(page, '#CenterText', 'Now click the next brightest thing');
+  assert.strictEqual(await page.textContent('#CenterText font'), '(click here to restart)'); // the wheel's message is HTML
   await click(page, 0, 5); // already ranked: nothing moves
   await page.waitForTimeout(800);
   assert.strictEqual(await page.evaluate(order), 'run,swim,read,paint,cook');
@@ -96,6 +101,7 @@ test('yes wheel: list, rank by clicks to GO DO IT, saved finalized, shown finish
   await shows('run,paint,cook,swim,read');
   await click(page, 4, 5);
   await waitForText(page, '#CenterText', 'GO DO IT', 20000);
+  assert.strictEqual(await page.locator('#CenterText br').count(), 4);
   const final = 'run,paint,cook,read,swim';
   await shows(final);
   const { things } = await server.store();

@@ -200,7 +200,7 @@ div.gridEditDragItem {
       jQuery.FromHtml("<button class='button weebly'>save this grid</button>").AppendTo(Element).On("click", DoSaveGrid);
       _ulGrids = jQuery.FromHtml("<div id='LoadGrid' class='list gridListBox'><label class='label'>saved grids (drop items here)</label><ul></ul></div>").AppendTo(Element).Find("ul");
       jQuery.FromHtml("<button class='button weebly'>erase the cloud</button>").AppendTo(Element).On("click", DoEraseCloud);
-      if (!Snsb.IsPxUser) jQuery.FromHtml("<div id='Anonymous'>Not signed in: your grids are kept for this browser only.</div>").AppendTo(Element);
+      if (!Snsb.IsPxUser) jQuery.FromHtml("<div id='Anonymous'>Not signed in: your grids are saved for anyone who is not signed in.</div>").AppendTo(Element);
       LoadGridsAw(Await.AsyncAw);
     }
 
@@ -305,7 +305,7 @@ div.gridEditDragItem {
       if (!string.IsNullOrEmpty(name)) {
         var grid = new SavedGrid();
         grid.name = name;
-        grid.items = _cloud.CloudItems;
+        grid.items = (List<string>)jQuery.Extend(new List<string>(), _cloud.CloudItems);
         _grids.grids[name] = grid;
         // The owner uid is set only on the first save and kept after that.
         _grids.uid = _grids.uid ?? Uid;

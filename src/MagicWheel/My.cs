@@ -85,7 +85,7 @@ namespace MagicWheel
                 (item == KyNewFwPage && (bool)(Storage.GetLocal(KyNewFwPage) ?? false)) ||
                 Input.Data.yatta == "x";
 
-            _pingOffline |= Project.Config.Offline;
+            _pingOffline = Project.Config.Offline;
 
             var aw = new Await();
 

@@ -58,7 +58,7 @@ namespace MagicWheel
                     a.PrintLine(txt, start, start + 90, rr);
                     rr -= LineHeight;
                 }
-                start += 360 / Wheel.Instance.Wp.Segs;
+                start += 360d / Wheel.Instance.Wp.Segs;
                 Wheel.Instance.WheelCtx.restore();
             });
             e.Remove();

@@ -392,8 +392,9 @@ textarea.OnTextCopy {
 				FwOuterEl.FadeIn(1200);
 				DrawWholeWheel(delegate
 				{
+					// Only the current wheel redraws on a resize.
 					jQuery.FromObject(Window.Self)
-						.Resize(RedrawWheel);
+						.Off("resize").Resize(RedrawWheel);
 					My.Ping("NewFwPage");
 				});
 			}, delay);
@@ -441,18 +442,18 @@ textarea.OnTextCopy {
 		[AlternateSignature]
 		public void RedrawWheel(Action after) { RedrawWheel((object)after); }
 		/// <summary>
-		/// The three RedrawWheel forms share one script function. When given a function, the text
-		/// is redrawn and the function called after the wheel. A window resize event, or no
-		/// argument, redraws the wheel only.
+		/// The three RedrawWheel forms share one script function. When given a function or a
+		/// window resize event, the text is redrawn (then the function called) after the wheel. No
+		/// argument redraws the wheel only.
 		/// </summary>
 		public void RedrawWheel(object e)
 		{
 			var fn = e as Action;
 			//redraw in case of resize event from Window
-			DrawWholeWheel(Type.GetScriptType(fn) == "function" ? (Action)delegate
+			DrawWholeWheel(e != null ? (Action)delegate
 			{
 				DrawAllText();
-				fn();
+				if (fn != null) fn();
 			} : null);
 		}
 
@@ -679,6 +680,8 @@ textarea.OnTextCopy {
 					OnAfterCreateWheel = null;
 					WheelComplete = true;
 				}
+				// A redraw replaces the spokes selector.
+				ReSpoke.RemWidget();
 				if (!Input.Data.hideSegSelect)
 				{
 					ReSpoke.AddWidget();
@@ -723,6 +726,11 @@ textarea.OnTextCopy {
 
 		public void DrawTo(string text, int pieIdx, Action fn)
 		{
+			// A wheel cleared by ReWheel draws nothing more.
+			if (Instance != this)
+			{
+				return;
+			}
 			// DrawTo works through shared fields (_px, _words, _divs, _boxes, _pieIdx). A call
 			// made while another is running is retried every 13ms until the running one finishes.
 			if (_drawToIng)
@@ -1466,10 +1474,11 @@ textarea.OnTextCopy {
 				"<div class='CenterCenter' style='width:" + width +
 				"px;height:" + width +
 				"px'></div>");
-			// The prompt is inserted as HTML; user text only as plain text.
-			if (text == null || text == Wp.ClickHere)
+			// The prompt, and the messages of a wheel whose centre the user never types (SkipYatta),
+			// are inserted as HTML; user text only as plain text.
+			if (text == null || text == Wp.ClickHere || Wp.SkipYatta)
 			{
-				inner.Html(Wp.ClickHere);
+				inner.Html(text ?? Wp.ClickHere);
 			}
 			else
 			{
@@ -1551,7 +1560,7 @@ textarea.OnTextCopy {
 
 		public void DrawCursorByDeg(int deg, string colorKey)
 		{
-			DrawCursorSlice(deg, deg + 360 / Wp.Segs, colorKey);
+			DrawCursorSlice(deg, (int)Math.Round(deg + 360d / Wp.Segs), colorKey);
 		}
 
 		/// <summary>
@@ -1588,11 +1597,11 @@ textarea.OnTextCopy {
 
 		public int CursorSegToDeg(int seg)
 		{
-			var adivs360 = 360 / Wp.Segs;
+			var adivs360 = 360d / Wp.Segs;
 			// The last term evaluates to 90 whatever Rotated is. With 8 segments, segment 0 starts
-			// at -112 degrees.
+			// at -112.5 degrees, rounded to -112.
 			var deg = (seg * adivs360) - (adivs360 / 2) - (int)(Rotated - (Rotated - 90));
-			return deg;
+			return (int)Math.Round(deg);
 		}
 
 		/// <summary>
@@ -1617,7 +1626,9 @@ textarea.OnTextCopy {
 
 		public void DrawControls()
 		{
-			// Existing controls are removed first so a redraw does not duplicate them.
+			// Existing controls are removed first so a redraw does not duplicate them; a shown
+			// save button stays shown.
+			var saveShown = jQuery.Select("#SaveBtn").Is(":visible");
 			jQuery.Select("#Choosers, #ClearBtn, #SaveBtn")
 				.Remove();
 
@@ -1663,6 +1674,10 @@ textarea.OnTextCopy {
 				jQuery.FromHtml("<button id='SaveBtn'>copy text</button>")
 					.AppendTo("#FwOuter")
 					.Click(OnTextCopy);
+			}
+			if (saveShown)
+			{
+				jQuery.Select("#SaveBtn").Show();
 			}
 			ToolTips.AddTo(jQuery.Select("div.Swatch"));
 		}

@@ -43,6 +43,8 @@ namespace TuneUp {
 		public jQueryObject GoldText;
 		jQueryObject _time;
 		jQueryObject _next;
+		// The step this page runs: only its own wheel's or cloud's finish marks it done.
+		TuStep _step;
 
 		public TuWidget() {
 			Instance = this;
@@ -104,6 +106,7 @@ namespace TuneUp {
 				Wheel.StartWheel(null);
 				return;
 			}
+			_step = step;
 			step.visitCount++;
 			// A revisit keeps the first start, so the elapsed time survives a reload.
 			if(!step.isStarted) step.startTime = new Date().GetTime();
@@ -138,10 +141,16 @@ namespace TuneUp {
 			GridCloud.PopEdit(widget, null);
 		}
 
+		/// <summary>
+		/// A finish after Next or a jump belongs to no current step, and a done step's replayed
+		/// finish (a reload) keeps its stop time; a skipped step that is finished counts as done.
+		/// </summary>
 		public void StepDone() {
-			Data.CurrentStep.isDone = true;
-			Data.CurrentStep.isSkipped = false;
-			Data.CurrentStep.stopTime = new Date().GetTime();
+			TuStep step = Data.CurrentStep;
+			if(step != _step || step.isDone && !step.isSkipped) return;
+			step.isDone = true;
+			step.isSkipped = false;
+			step.stopTime = new Date().GetTime();
 			Data.Save();
 			_next.Show();
 		}

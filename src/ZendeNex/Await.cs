@@ -16,18 +16,21 @@ namespace ZendeNex
         public object Result;
 
         /// <summary>A new awaiter nobody waits on.</summary>
-        public static Await AsyncAw => new Await();
+        public static Await AsyncAw
+        {
+            get { return new Await(); }
+        }
 
         Await Add(Action<Await> step) { _steps.Add(step); return this; }
 
-        public Await AddDx(Action<Await> fn) => Add(aw => { fn(aw); aw.Done(); });
-        public Await AddDl(Action<Await> fn) => Add(fn);
-        public Await AddAw(Action<Await> fn) => Add(aw => fn(new Await { _parent = aw }));
-        public Await AddAw<T1, T2>(Action<Await, T1, T2> fn, T1 a, T2 b) => AddAw(aw => fn(aw, a, b));
-        public Await AddFn<T>(Action<T> fn, T arg) => AddDx(aw => fn(arg));
-        public Await WaitDx(Func<bool> test) => Add(aw => Snsb.WaitOn(aw.Done, test));
+        public Await AddDx(Action<Await> fn) { return Add(aw => { fn(aw); aw.Done(); }); }
+        public Await AddDl(Action<Await> fn) { return Add(fn); }
+        public Await AddAw(Action<Await> fn) { return Add(aw => fn(new Await { _parent = aw })); }
+        public Await AddAw<T1, T2>(Action<Await, T1, T2> fn, T1 a, T2 b) { return AddAw(aw => fn(aw, a, b)); }
+        public Await AddFn<T>(Action<T> fn, T arg) { return AddDx(aw => fn(arg)); }
+        public Await WaitDx(Func<bool> test) { return Add(aw => Snsb.WaitOn(aw.Done, test)); }
 
-        public void Commit() => Done();
+        public void Commit() { Done(); }
 
         public void Commit(Await parent)
         {

@@ -27,8 +27,8 @@ namespace ZendeNex
 
     public static class CssTransition
     {
-        public static void FadeOut(jQueryObject el, int ms, Action fn) => el.FadeOut(ms, fn);
-        public static void FadeIn(jQueryObject el, int ms, Action fn) => JsBridge.Call(el.Js, "fadeIn", ms, fn);
-        public static void Animate(jQueryObject el, Dictionary props, Dictionary options) => el.Animate(props, options);
+        public static void FadeOut(jQueryObject el, int ms, Action fn) { el.FadeOut(ms, fn); }
+        public static void FadeIn(jQueryObject el, int ms, Action fn) { JsBridge.Call(el.Js, "fadeIn", ms, fn); }
+        public static void Animate(jQueryObject el, Dictionary props, Dictionary options) { el.Animate(props, options); }
     }
 }

@@ -6,9 +6,12 @@ namespace ZendeNex
 {
     public static class Dom
     {
-        static jQueryObject Win => jQuery.FromObject(Window.Self);
+        static jQueryObject Win
+        {
+            get { return jQuery.FromObject(Window.Self); }
+        }
 
-        public static int DocumentScrollTop() => JsBridge.Call<int>(Win.Js, "scrollTop");
+        public static int DocumentScrollTop() { return JsBridge.Call<int>(Win.Js, "scrollTop"); }
 
         /// <summary>Scrolls the least that brings el into the window (10px spare), then aw.Done().</summary>
         public static void ScrollInViewAw(Await aw, jQueryObject el)
@@ -25,7 +28,7 @@ namespace ZendeNex
                 .Animate(new Dictionary("scrollTop", pos), new Dictionary("duration", 300, "complete", (Action)aw.Done));
         }
 
-        public static void UnFocus() => Script.Literal("document.activeElement && document.activeElement.blur()");
+        public static void UnFocus() { Script.Literal("document.activeElement && document.activeElement.blur()"); }
     }
 
     public static class Closer

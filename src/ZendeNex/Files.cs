@@ -10,7 +10,10 @@ namespace ZendeNex
         {
             var d = new Dictionary();
             foreach (var p in o.GetType().GetProperties())
-                if (p.GetValue(o) is object v) d[p.Name] = v;
+            {
+                var v = p.GetValue(o);
+                if (v != null) d[p.Name] = v;
+            }
             return d;
         }
     }
@@ -18,6 +21,9 @@ namespace ZendeNex
     public static class Rx
     {
         /// <summary>A script object (Dictionary, object[]) recast as the .NET type t.</summary>
-        public static object ReCast(object o, Type t) => Json.ParseAs(Json.Stringify(o), t);
+        public static object ReCast(object o, Type t)
+        {
+            return Json.ParseAs(Json.Stringify(o), t);
+        }
     }
 }

@@ -14,6 +14,9 @@ namespace ZendeNex
         }
 
         /// <summary>Truncated toward zero.</summary>
-        public static int ParseInt(double d) => double.IsFinite(d) ? (int)d : 0;
+        public static int ParseInt(double d)
+        {
+            return double.IsFinite(d) ? (int)d : 0;
+        }
     }
 }

@@ -15,6 +15,6 @@ namespace ZendeNex
         public bool Offline;
 
         /// <summary>The config is ready once the page script has set the paths: fn runs deferred.</summary>
-        public void AfterConfig(Action fn) => Snsb.Defer(fn);
+        public void AfterConfig(Action fn) { Snsb.Defer(fn); }
     }
 }

@@ -14,8 +14,8 @@ namespace ZendeNex.MachineContainer
 
 namespace ZendeNex
 {
-    /// <summary>Topics (named values) kept on the server. Users are anonymous here, so the Script#
-    /// flag for per-browser topics changes nothing.</summary>
+    /// <summary>Topics (named values) kept on the server. A topic saved with the browser flag is
+    /// kept for this browser alone (by BrowserId).</summary>
     public static class SqlStorage
     {
         const string BrowserKey = "@BrowserId";
@@ -43,25 +43,38 @@ namespace ZendeNex
             });
         }
 
-        public static void SaveTopic(string topic, object data) => SaveTopic(topic, data, false);
-        public static void SaveTopic(string topic, object data, bool browser) =>
-            Post(new Dictionary("op", "save", "topic", topic, "data", data), d => { });
+        /// <summary>The request of the name/value pairs; with the browser flag it names this browser too.</summary>
+        static Dictionary Request(bool browser, params object[] pairs)
+        {
+            var r = new Dictionary(pairs);
+            if (browser) r["browser"] = BrowserId.id;
+            return r;
+        }
 
-        public static void LoadTopicAw(Await aw, string topic, Type type) => LoadTopicAw(aw, topic, type, false);
+        public static void SaveTopic(string topic, object data) { SaveTopic(topic, data, false); }
+
+        public static void SaveTopic(string topic, object data, bool browser)
+        {
+            Post(Request(browser, "op", "save", "topic", topic, "data", data), d => { });
+        }
+
+        public static void LoadTopicAw(Await aw, string topic, Type type) { LoadTopicAw(aw, topic, type, false); }
 
         /// <summary>aw.Result = the topic read back as type; a new one when it is absent or the load failed.</summary>
         public static void LoadTopicAw(Await aw, string topic, Type type, bool browser)
         {
-            Post(new Dictionary("op", "load", "topic", topic), d =>
+            Post(Request(browser, "op", "load", "topic", topic), d =>
             {
-                var data = d?["data"];
+                var data = d == null ? null : d["data"];
                 aw.Result = data == null ? Activator.CreateInstance(type) : Json.ParseAs(Json.Stringify(data), type);
                 aw.Done();
             });
         }
 
-        public static void RemoveTopicAw(Await aw, string topic, bool browser) =>
-            Post(new Dictionary("op", "remove", "topic", topic), d => aw.Done());
+        public static void RemoveTopicAw(Await aw, string topic, bool browser)
+        {
+            Post(Request(browser, "op", "remove", "topic", topic), d => aw.Done());
+        }
     }
 
     public class SqlThingData
@@ -81,12 +94,14 @@ namespace ZendeNex
         {
             SqlStorage.Post(new Dictionary("op", "store", "thing", td), d =>
             {
-                aw.Result = d?["id"];
+                aw.Result = d == null ? null : d["id"];
                 aw.Done();
             });
         }
 
-        public static void StoreIdTopicAw(Await aw, string topic, object data, bool secret) =>
+        public static void StoreIdTopicAw(Await aw, string topic, object data, bool secret)
+        {
             StoreThingAw(aw, new SqlThingData { topic = topic, thing = data, secret = secret, userId = Snsb.MasterId });
+        }
     }
 }

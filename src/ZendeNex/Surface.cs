@@ -18,11 +18,13 @@ namespace ZendeNex
         // AboveHider holds from the start, also before the cover is first shown.
         static Surface() { MyCss.AddStyleOnce(typeof(Surface).FullName, Css); }
 
-        public static jQueryObject Hider(bool show) => Hider(show, 0.25, "#000", null);
+        public static jQueryObject Hider(bool show)
+        {
+            return Hider(show, 0.25, "#000", null);
+        }
 
         public static jQueryObject Hider(bool show, double opacity, string color, jQueryObject body)
         {
-            MyCss.AddStyleOnce(typeof(Surface).FullName, Css);
             var h = jQuery.Select("#Hider");
             if (h.Length == 0) h = jQuery.FromHtml("<div id='Hider'/>").AppendTo(body ?? jQuery.FromElement(Document.Body));
             HiderShown = show;
@@ -34,7 +36,6 @@ namespace ZendeNex
 
         public static void Spinner(bool on)
         {
-            MyCss.AddStyleOnce(typeof(Surface).FullName, Css);
             jQuery.Select("#Spinner").Remove();
             if (on) jQuery.FromHtml("<img id='Spinner' src='nsb/fw/images/spinner32.gif'/>").AppendTo(Document.Body);
         }

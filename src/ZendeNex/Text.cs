@@ -23,8 +23,10 @@ namespace ZendeNex
             return css;
         }
 
-        public static double PxPerEm(jQueryObject el) =>
-            double.Parse(el.GetCSS("font-size").Replace("px", ""), CultureInfo.InvariantCulture);
+        public static double PxPerEm(jQueryObject el)
+        {
+            return double.Parse(el.GetCSS("font-size").Replace("px", ""), CultureInfo.InvariantCulture);
+        }
 
         public static void SelectRange(jQueryObject el, int start, int end)
         {
@@ -32,6 +34,9 @@ namespace ZendeNex
             JsBridge.Call(el[0].Js, "setSelectionRange", start, end);
         }
 
-        public static void SelectRange(this jQueryObject el, int start) => SelectRange(el, start, el.GetValue().Length);
+        public static void SelectRange(this jQueryObject el, int start)
+        {
+            SelectRange(el, start, el.GetValue().Length);
+        }
     }
 }

@@ -12,7 +12,10 @@ namespace ZendeNex
             return el;
         }
 
-        public static void ClearTips() => JsBridge.Call(jQuery.Select(":data(ui-tooltip)").Js, "tooltip", "close");
+        public static void ClearTips()
+        {
+            JsBridge.Call(jQuery.Select(":data(ui-tooltip)").Js, "tooltip", "close");
+        }
 
         /// <summary>Takes the tooltip off el; without keepTitle the title goes too, so no
         /// browser tip replaces it.</summary>
