@@ -21,7 +21,9 @@ let db = { topics: {}, things: [], pings: [] };
 try { db = Object.assign(db, JSON.parse(fs.readFileSync(dataFile, 'utf8'))); } catch (e) { /* fresh store */ }
 function persist() {
   fs.mkdirSync(path.dirname(dataFile), { recursive: true });
-  fs.writeFileSync(dataFile, JSON.stringify(db, null, 1));
+  // Written whole, then renamed into place, so a reader never finds it half written.
+  fs.writeFileSync(dataFile + '.tmp', JSON.stringify(db, null, 1));
+  fs.renameSync(dataFile + '.tmp', dataFile);
 }
 
 function send(res, status, body, type) {

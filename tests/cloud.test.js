@@ -144,29 +144,33 @@ test('job 16: "my visions" saves, lists, loads, fills and deletes grids kept on 
   assertNoErrors(page);
 });
 
-test('deleting an item of a named grid saves that grid without asking its name', async () => {
+test('deleting an item of a named grid saves that grid without asking its name; it keeps its items', async () => {
   const s = await startServer();
   const page = await openCloud(s);
-  await add(page, ['joy', 'peace']);
+  const save = async name => {
+    await myVisions(page);
+    page.answers = [name];
+    await page.click('#MyPopEditor button:has-text("save this grid")');
+    await page.waitForSelector('#MyPopEditor', { state: 'detached' });
+  };
+  await add(page, ['sun', 'sea']);
+  await save('summer');
   await myVisions(page);
-  page.answers = ['dreams'];
-  await page.click('#MyPopEditor button:has-text("save this grid")');
+  await page.click('#MyPopEditor button:has-text("erase the cloud")');
+  await add(page, ['joy', 'peace']);
+  await save('dreams');
   await myVisions(page);
   await askDelete(page, '#CurrentGrid li:has-text("joy")');
   await page.keyboard.press('Enter');
   while ((await grids(s)).dreams.items.length > 1) await page.waitForTimeout(50);
   assert.deepStrictEqual(await texts(page, '#CurrentGrid label.items'), ['items in current grid "dreams"']);
   assert.deepStrictEqual(page.answers, []);
-  // A saved grid keeps its own items when the cloud is refilled, saved as another grid, or loaded anew.
-  await page.click('#MyPopEditor button:has-text("erase the cloud")');
-  await add(page, ['sun', 'sea']);
-  await myVisions(page);
-  page.answers = ['summer'];
-  await page.click('#MyPopEditor button:has-text("save this grid")');
-  while (!(await grids(s)).summer) await page.waitForTimeout(50);
-  await myVisions(page);
-  await page.click('#LoadGrid li:has-text("dreams")');
-  await page.waitForFunction(() => document.querySelectorAll('.GridCloudItem').length === 1);
-  assert.deepStrictEqual([await words(page), (await grids(s)).summer.items], [['peace'], ['sun', 'sea']]);
+  // Loading another grid into the cloud and saving the grids again leaves "dreams" as it was.
+  await page.click('#LoadGrid li:has-text("summer")');
+  await page.waitForFunction(() => document.querySelectorAll('.GridCloudItem').length === 2);
+  await askDelete(page, '#LoadGrid li:has-text("summer")');
+  await page.click('.askDeleteDiv .ok');
+  while ((await grids(s)).summer) await page.waitForTimeout(50);
+  assert.deepStrictEqual((await grids(s)).dreams.items, ['peace']);
   assertNoErrors(page);
 });

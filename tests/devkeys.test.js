@@ -74,7 +74,7 @@ test('ping answers: recode is run (a bad one reported), the file time is kept, a
   await note(page, 'lost');
   await page.waitForTimeout(500);
   await note(page, 'sent again');
-  while ((await server.pings()).length < 3) await page.waitForTimeout(100);
+  for (let i = 0; i < 100 && (await server.pings()).length < 3; i++) await page.waitForTimeout(100);
   const pings = await server.pings();
   assert.deepStrictEqual(pings.map(p => p.Item), ['LoadFwPage', 'NewFwPage', 'DevNote']);
   assert.strictEqual(JSON.parse(pings[2].Data).msg.msg, 'sent again');

@@ -34,16 +34,9 @@ async function startServer() {
   const dir = fs.mkdtempSync(path.join(os.tmpdir(), 'fw-'));
   dirs.push(dir);
   const server = { dataFile: path.join(dir, 'store.json') };
-  // The server's data file, as it wrote it last (read again when caught half written).
-  const data = (tries = 100) => {
-    try {
-      return fs.existsSync(server.dataFile) ? JSON.parse(fs.readFileSync(server.dataFile, 'utf8'))
-        : { topics: {}, things: [], pings: [] };
-    } catch (e) {
-      if (e instanceof SyntaxError && tries > 0) return data(tries - 1);
-      throw e;
-    }
-  };
+  // The server's data file, as it wrote it last.
+  const data = () => fs.existsSync(server.dataFile) ? JSON.parse(fs.readFileSync(server.dataFile, 'utf8'))
+    : { topics: {}, things: [], pings: [] };
   Object.assign(server, await launch(server.dataFile), {
     async stop() { await kill(server.proc); servers.delete(server); },
     pings: () => data().pings,
