@@ -33,8 +33,16 @@ async function add(page, list) {
   await page.waitForSelector('#GridCloudAsker', { state: 'detached' });
 }
 
-async function myVisions(page) {
+async function myVisions(page, tries = 3) {
   await page.click('#GridCloudBtns #GridCloudEraseBtn');
+  // A drifting word can pass over the button as it is clicked; the cloud's asker opens instead,
+  // and a user closes it and clicks again.
+  await page.waitForSelector('#CurrentGrid label.items label, #GridCloudInput');
+  if (tries > 1 && await page.isVisible('#GridCloudInput')) {
+    await page.keyboard.press('Escape');
+    await page.waitForSelector('#GridCloudAsker', { state: 'detached' });
+    return myVisions(page, tries - 1);
+  }
   await page.waitForSelector('#CurrentGrid label.items label');
 }
 
