@@ -161,7 +161,7 @@ test('a finish belongs to its own step: a reload keeps a done step\'s time, and 
   // Next at once, while the next page is slow to come: the old wheel's finish lands before it does.
   await page.route('**/hooponopono.html', async r => { await new Promise(f => setTimeout(f, 8000)); r.continue(); });
   await page.reload();
-  await next(page);
+  await page.click('#TuNextBtn', { timeout: 10000, noWaitAfter: true }); // the test waits for the slow page below
   await page.waitForURL(/hooponopono/, { timeout: 30000 });
   await seen(page, '3', NAMES[2]);
   const d = await tu(s, page);
