@@ -118,10 +118,10 @@ test('job 11: a window resize redraws the wheel and keeps its data', async () =>
   await js(page, () => document.querySelector('#Piece0').old = 1);
   await page.setViewportSize({ width: 900, height: 900 });
   await wait(page, () => !document.querySelector('#Piece0').old && document.querySelector('#CenterText'));
-  await wait(page, () => document.querySelector('#Piece11').textContent === '12slice12');
-  assert.deepStrictEqual(await js(page, () => [document.querySelector('#CenterText').textContent,
-    document.querySelector('#Piece0').textContent.replace(/\s/g, ''), document.querySelector('.WereBox').textContent]),
-  ['I am free', '1slice1more', 'I feel stuck']);
+  // A resize may come as more than one event, each redrawing the slices one by one: wait for the last.
+  await wait(page, () => document.querySelector('#Piece11').textContent === '12slice12' &&
+    [document.querySelector('#CenterText').textContent, document.querySelector('#Piece0').textContent.replace(/\s/g, ''),
+      document.querySelector('.WereBox').textContent].join('|') === 'I am free|1slice1more|I feel stuck');
   await click(page, 2, 12);
   await type(page, null, null);
   assert.strictEqual(await editor(page), 'slice 3');
