@@ -27,6 +27,14 @@ async function resume(s, path, data) {
     localStorage: { '@BrowserId': JSON.stringify({ type: 'ZendeNex.MachineContainer.BrowserType', value: { id: 'b1' } }) } });
 }
 
+// Opens the home page and starts a session there: its first step opens on appreciation.html.
+async function start(s, options) {
+  const page = await openPage(s, 'index.html', options);
+  await page.click('#TuStartBtn', { timeout: 20000 });
+  await page.waitForURL(/appreciation/);
+  return page;
+}
+
 async function cloud(page) {
   for (const w of ['joy', 'peace', 'light', 'ease', 'fun']) {
     await page.click('#GridCloud');
@@ -52,9 +60,7 @@ const next = async page => {
 
 test('job 17: a session runs its steps in order across the pages', async () => {
   const s = await startServer();
-  const page = await openPage(s, 'index.html', { clock: true });
-  await page.click('#TuStartBtn', { timeout: 20000 });
-  await page.waitForURL(/appreciation/);
+  const page = await start(s, { clock: true });
   await seen(page, '1', NAMES[0]);
   await waitForText(page, '#TuWidget .quotation', 'Within 17 seconds');
   await waitForText(page, '#TuWidget .quoteBy', 'Abraham');
@@ -94,9 +100,7 @@ test('job 17: a session runs its steps in order across the pages', async () => {
 
 test('job 18: step details list, skip, show/hide time, jump back, quit', async () => {
   const s = await startServer();
-  const page = await openPage(s, 'index.html');
-  await page.click('#TuStartBtn', { timeout: 20000 });
-  await page.waitForURL(/appreciation/);
+  const page = await start(s);
   await page.click('#TuDetailsBtn', { timeout: 20000 });
   assert.deepStrictEqual(await page.locator('#StepList .stepName').allTextContents(), NAMES.slice(0, 4));
   await waitForText(page, '#StepList .ui-accordion-content-active', 'vision cloud');
@@ -172,15 +176,11 @@ test('a finish belongs to its own step: a reload keeps a done step\'s time, and 
 
 test('two browsers keep a session each', async () => {
   const s = await startServer();
-  const a = await openPage(s, 'index.html');
-  await a.click('#TuStartBtn', { timeout: 20000 });
-  await a.waitForURL(/appreciation/);
+  const a = await start(s);
   await a.click('#TuDetailsBtn', { timeout: 20000 });
   await a.click('.skipBtn');
   await seen(a, '2', NAMES[1]);
-  const b = await openPage(s, 'index.html');
-  await b.click('#TuStartBtn', { timeout: 20000 });
-  await b.waitForURL(/appreciation/);
+  const b = await start(s);
   await seen(b, '1', NAMES[0]);
   await a.reload();
   await seen(a, '2', NAMES[1]);
