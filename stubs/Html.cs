@@ -94,6 +94,7 @@ namespace System.Html
         public static DomStorage LocalStorage => new DomStorage(JsBridge.Get<JSObject>(W, "localStorage"));
         public static DomStorage SessionStorage => new DomStorage(JsBridge.Get<JSObject>(W, "sessionStorage"));
         public static int SetInterval(Action fn, int ms) => JsBridge.Call<int>(W, "setInterval", fn, ms);
+        public static void ClearInterval(int id) => JsBridge.Call(W, "clearInterval", id);
         public static int SetTimeout(Action fn, int ms) => JsBridge.Call<int>(W, "setTimeout", fn, ms);
         public static string Prompt(string message) => JsBridge.Call<string>(W, "prompt", message);
     }

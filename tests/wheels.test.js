@@ -63,12 +63,21 @@ test("ho'oponopono wheel: prompts, dim, 540° spin, timer dialog, green timer an
   assertNoErrors(page);
 });
 
-test("ho'oponopono wheel: once the timer was explained in this session, it starts without the dialog", async () => {
+test("ho'oponopono wheel: once the timer was explained in this session, it starts without the dialog, and erase stops it", async () => {
   const page = await opened(await startServer(), 'hooponopono.html', { sessionStorage: { 'Wheel-SeenHopoTmrMsg': 'true' } });
+  await page.evaluate(() => { // the page's one-second intervals that still run
+    const set = setInterval, clear = clearInterval; window.ticking = new Set();
+    window.setInterval = (f, ms) => { const id = set(f, ms); if (ms === 1000) ticking.add(id); return id; };
+    window.clearInterval = id => { ticking.delete(id); clear(id); };
+  });
   await click(page, -1, 4);
   for (const t of ['Jordan shouts', 'All calm', ...hopoTexts]) await type(page, t);
   await waitForText(page, '.DoTime', 'sec', 20000);
   assert.strictEqual(await page.locator('.ui-dialog').count(), 0);
+  // Erase removes the timer, and it stops ticking.
+  assert.strictEqual(await page.evaluate(() => ticking.size), 1);
+  await page.click('#ClearBtn');
+  await page.waitForFunction(() => !document.querySelector('.DoTime') && !ticking.size, null, { timeout: 20000 });
   assertNoErrors(page);
 });
 

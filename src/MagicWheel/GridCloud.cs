@@ -164,6 +164,7 @@ namespace MagicWheel
         private int _extraHeight = 100;
 
         private static GridCloud _instance;
+        private static int _bblInterval;
         public readonly List<string> CloudItems = new List<string>();
         private readonly jQueryObject _myBody;
 
@@ -266,6 +267,7 @@ namespace MagicWheel
         public void Die()
         {
             jQuery.Select("#GridCloud", _myBody).Remove();
+            Window.ClearInterval(_bblInterval);
 
             if (Element != null)
                 Element.Remove();
@@ -421,7 +423,7 @@ namespace MagicWheel
                                         ShowItem(text);
                                         TempSave();
                                     }
-                                    jQuery.Select(".tokenInputDropdown").RemoveClass("AboveHider");
+                                    jQuery.Select(".ui-autocomplete").RemoveClass("AboveHider");
                                     Ask();
                                 });
         }
@@ -542,7 +544,7 @@ namespace MagicWheel
                                                     "rgba(255, 0, 0, 0.9)", "rgba(0, 255, 0, 0.9)",
                                                     "rgba(0, 0, 255, 0.9)", "rgba(255, 255, 0, 0.9)", "rgba(0, 255, 255, 0.9)", "rgba(255, 0, 255, 0.9)", "rgba(255, 255, 255, 0.9)"
                                                 };
-                                      string shadowColor = shadowColors[Snsb.RandomOf(6) - 1];
+                                      string shadowColor = shadowColors[Snsb.RandomOf(shadowColors.Length) - 1];
 
                                       item.CSS(new Dictionary
                                                {{"text-shadow", "1px 0px 20px " + shadowColor}, {"top", _t}, {"left", _l}, {"font-size", _f}});
@@ -611,7 +613,7 @@ namespace MagicWheel
                            jQuery.Select("#TuWidget").AddClass("AboveHider");
                            int cnt = 0;
                            // Updates the count bubble only when the count changes; it is polled
-                           // every 100 ms.
+                           // every 100 ms, by one timer at a time, until the cloud dies.
                            Action bblFn = delegate
                                           {
                                               int count = CloudItems.Count;
@@ -624,7 +626,8 @@ namespace MagicWheel
                                                   bubble.Html(count.ToString());
                                               }
                                           };
-                           Window.SetInterval(bblFn, 100);
+                           Window.ClearInterval(_bblInterval);
+                           _bblInterval = Window.SetInterval(bblFn, 100);
                            // The step completes once five entries exist. The bubble is refreshed
                            // first so it shows the final count.
                            Snsb.WaitOn(delegate(object o)

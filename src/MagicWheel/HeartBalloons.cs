@@ -141,7 +141,7 @@ img.Spinner32 {
                             .CSS(new
                             {
                                 top = Wheel.Instance.Cy,
-                                left = Wheel.Instance.Cy,
+                                left = Wheel.Instance.Cx,
                             })
                             .Attribute("src", HeartImg)
                             .Data("seg", seg);

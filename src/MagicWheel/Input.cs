@@ -443,7 +443,7 @@ textarea.Input {
         {
             // Enter without Shift, or Tab, saves; Shift+Enter keeps a newline. Escape (27) closes
             // without storing. The flow runs from starting text to center to slice 0.
-            if ((e.Which == 13 && !e.ShiftKey) || e.Which == 9) { EndWereEdit(e); if (Snsb.IsEmpty(Data.were)) EditWere(); else EditCenter(); }
+            if ((e.Which == 13 && !e.ShiftKey) || e.Which == 9) { EndWereEdit(e); if (!Snsb.IsEmpty(Data.were)) EditCenter(); }
             else if (e.Which == 27) { _editing.Parent().Remove(); _editing = null; Snsb.CancelEvent(e); }
         }
 

@@ -37,6 +37,7 @@ namespace MagicWheel
 
         public void Remove()
         {
+            Window.ClearInterval(_ev);
             Element.Remove();
         }
 

@@ -1031,7 +1031,7 @@ textarea.OnTextCopy {
 		public void Rotate(jQueryObject el, double angle)
 		{
 			Rotated = angle + 90;
-			Rotated = Rotated >= 360 ? 360 - Rotated : Rotated;
+			Rotated = Rotated >= 360 ? Rotated - 360 : Rotated;
 			RawRotate(el, -angle);
 		}
 

@@ -86,7 +86,7 @@ namespace TuneUp {
             Element = jQuery.FromHtml("<div id='TuDetailEditor' class='tuWidgetEditor AboveHider'/>")
                 .InsertAfter(jQuery.Select("#TuDetailsBtn", _widget.GoldText));
             PrefixFree.AddStyleOnce(typeof(TuDetailEditor).FullName, Css);
-            jQuery.Document.On("TuDataNextEv TuDataDoneEv", Close);
+            jQuery.Document.On("TuDataNextEv.tue TuDataDoneEv.tue", Close);
             var current = _widget.Data.CurrentStep;
             var list = jQuery.FromHtml("<div id='StepList'/>").AppendTo(Element);
             int inc = 0;
@@ -154,10 +154,12 @@ namespace TuneUp {
         }
 
         /// <summary>
-        /// Clearing _instance lets the next construction open a fresh editor.
+        /// Clearing _instance lets the next construction open a fresh editor; the next one binds
+        /// its own step events.
         /// </summary>
         public void Close(jQueryEvent e) {
             _instance = null;
+            jQuery.Document.Off(".tue");
             Element.SlideUp(350, () => Element.Remove());
         }
 

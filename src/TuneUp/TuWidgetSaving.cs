@@ -93,7 +93,7 @@ namespace TuneUp {
 				if(string.IsNullOrEmpty(pageUrl) && Window.Top.Location.Pathname == "/") {
 					return true;
 				}
-				return Window.Top.Location.Href.IndexOf(pageUrl) >= 0;
+				return !string.IsNullOrEmpty(pageUrl) && Window.Top.Location.Href.IndexOf(pageUrl) >= 0;
 			}
 		}
 		public string PageUrl {
