@@ -613,7 +613,7 @@ namespace MagicWheel
                            jQuery.Select("#TuWidget").AddClass("AboveHider");
                            int cnt = 0;
                            // Updates the count bubble only when the count changes; it is polled
-                           // every 100 ms, by one timer at a time, until the cloud dies.
+                           // every 100 ms until the cloud dies (a new cloud's Die stops the old timer).
                            Action bblFn = delegate
                                           {
                                               int count = CloudItems.Count;
@@ -626,7 +626,6 @@ namespace MagicWheel
                                                   bubble.Html(count.ToString());
                                               }
                                           };
-                           Window.ClearInterval(_bblInterval);
                            _bblInterval = Window.SetInterval(bblFn, 100);
                            // The step completes once five entries exist. The bubble is refreshed
                            // first so it shows the final count.
