@@ -82,19 +82,19 @@ namespace MagicWheel
             RotateGear(d, sduration);
         }
 
-        public static void RotateGear(jQueryObject el, int s)
+        public static void RotateGear(jQueryObject el, int ms)
         {
             string spintype;
-            string d;
+            string duration;
 
             PrefixFree.AddStyleOnce(typeof(GearWorks).FullName, Css);
             spintype = (el.GetAttribute("class") ?? "").IndexOf("spincc") >= 0 ? "spincc" : "spincw";
-            d = s + "ms";
+            duration = ms + "ms";
             el.RemoveClass("spincw spincc");
-            el.CSS("-webkit-animation-duration", d);
-            el.CSS("-moz-animation-duration", d);
-            el.CSS("-ms-animation-duration", d);
-            el.CSS("animation-duration", d);
+            el.CSS("-webkit-animation-duration", duration);
+            el.CSS("-moz-animation-duration", duration);
+            el.CSS("-ms-animation-duration", duration);
+            el.CSS("animation-duration", duration);
             el.AddClass(spintype);
         }
     }

@@ -10,7 +10,7 @@ namespace MagicWheel
 {
     /// <summary>
     /// The page's cloud widget. Its items live in CloudItems and are mirrored to session storage
-    /// under GridClouldKey. The border choice is kept in local storage under CloudBorderKey.
+    /// under GridCloudKey. The border choice is kept in local storage under CloudBorderKey.
     /// </summary>
     public class GridCloud : TuBase
     {
@@ -158,7 +158,7 @@ namespace MagicWheel
         private int _aboveTop = 76;
         private int _baseHeight = 100;
 
-        private const string GridClouldKey = "BelriniaGridCloud2";
+        private const string GridCloudKey = "BelriniaGridCloud2";
         public const int MaxFontSize = 28;
         private const string CloudBorderKey = "BelriniaGridCloudBorder";
         private int _extraHeight = 100;
@@ -299,7 +299,7 @@ namespace MagicWheel
         public void DoOnErase(jQueryEvent e)
         {
             jQuery.Select(".GridCloudItem, .GridCloudPrompt", Element).Remove();
-            Storage.RemoveSession(GridClouldKey);
+            Storage.RemoveSession(GridCloudKey);
             CloudItems.Clear();
             Name = null;
             ClickMsg();
@@ -312,7 +312,7 @@ namespace MagicWheel
             // Restoring and sliding open wait half a second after construction.
             Snsb.Defer(delegate
                        {
-                           var items = (SavedGrid) Storage.GetSession(GridClouldKey, true);
+                           var items = (SavedGrid) Storage.GetSession(GridCloudKey, true);
                            if (items != null)
                            {
                                Name = items.name;
@@ -325,10 +325,10 @@ namespace MagicWheel
         public void ToggleBorder(object e)
         {
             // A boolean arrives here through the event parameter. true means "border on", so
-            // doBorder is its negation. A click instead toggles from the current class.
-            bool handIt = Type.GetScriptType(e) != "boolean";
-            bool doBorder = handIt ? Element.Is(".borderCloud") : !(bool) e;
-            if (doBorder)
+            // removeBorder is its negation. A click instead toggles from the current class.
+            bool isClick = Type.GetScriptType(e) != "boolean";
+            bool removeBorder = isClick ? Element.Is(".borderCloud") : !(bool) e;
+            if (removeBorder)
             {
                 Element.RemoveClass("borderCloud");
                 _baseHeight = 80;
@@ -346,7 +346,7 @@ namespace MagicWheel
             }
 
             // Only a click redraws; the boolean path runs before the items are laid out.
-            if (handIt)
+            if (isClick)
                 Refresh();
         }
 
@@ -453,10 +453,10 @@ namespace MagicWheel
             if (CloudItems.Count > 0)
             {
                 var gridToSave = new SavedGrid {name = Name, items = CloudItems};
-                Storage.SetSession(GridClouldKey, gridToSave, true);
+                Storage.SetSession(GridCloudKey, gridToSave, true);
             }
             else
-                Storage.RemoveSession(GridClouldKey);
+                Storage.RemoveSession(GridCloudKey);
         }
 
         protected override void BeforeSlideOpen(jQueryObject el)
@@ -587,11 +587,11 @@ namespace MagicWheel
             return jQuery.FromHtml("<div/>").Text(text).GetHtml();
         }
 
-        private static int WidthAtFont(jQueryObject item, int fontWidth)
+        private static int WidthAtFont(jQueryObject item, int fontSize)
         {
             // Scales the current width by the font ratio. For example, 120 px at 20 px font
             // becomes 180 px at 30 px.
-            return (int) (((item.GetWidth()/Number.ParseInt(item.GetCSS("font-size"))))*fontWidth);
+            return (int) (((item.GetWidth()/Number.ParseInt(item.GetCSS("font-size"))))*fontSize);
         }
 
         private void Reanimate(jQueryObject el)

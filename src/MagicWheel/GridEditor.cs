@@ -284,10 +284,10 @@ div.gridEditDragItem {
       var name = (string)jQuery.FromElement(e.Target).GetDataValue("name");
       // A drop on an element without "name" data is ignored.
       if (name != null) {
-        var spokily = ui.Draggable.Find("span.text").GetText();
-        Inform.Debug("dropped : adding '{0}' to '{1}'", spokily, name);
+        var item = ui.Draggable.Find("span.text").GetText();
+        Inform.Debug("dropped : adding '{0}' to '{1}'", item, name);
         // Duplicates are not added, but the save and refill still run.
-        if (!_grids.grids[name].items.Contains(spokily)) _grids.grids[name].items.Add(spokily);
+        if (!_grids.grids[name].items.Contains(item)) _grids.grids[name].items.Add(item);
         SaveAllGrids();
         FillGridsList(_ulGrids);
       }

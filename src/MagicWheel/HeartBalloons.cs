@@ -51,7 +51,7 @@ img.Spinner32 {
         private const string HeartImg = "nsb/fw/images/heart.png";
         private const string HeartImg2 = "nsb/fw/images/heart2.png";
         private const string SpinnerImg = "nsb/fw/images/spinner32.gif";
-        public static jQueryObject BallonsEl;
+        public static jQueryObject BalloonsEl;
         private readonly List<string> _easings = new List<string>
         {
             "easeOutQuint",
@@ -83,23 +83,23 @@ img.Spinner32 {
 
         public HeartBalloons AppendTo(jQueryObject toEl)
         {
-            if (BallonsEl != null) BallonsEl.Remove();
-            BallonsEl = jQuery.FromHtml(Html);
-            BallonsEl.AppendTo(toEl);
+            if (BalloonsEl != null) BalloonsEl.Remove();
+            BalloonsEl = jQuery.FromHtml(Html);
+            BalloonsEl.AppendTo(toEl);
             return this;
         }
 
         public void ReHeart()
         {
-            List<string> v;
+            List<string> segs;
             int i;
 
-            v = Input.Data.segs;
+            segs = Input.Data.segs;
             i = 0;
 
-            foreach (string e in v)
+            foreach (string text in segs)
             {
-                if (!Snsb.IsEmpty(e)) AddOne(i);
+                if (!Snsb.IsEmpty(text)) AddOne(i);
                 i++;
             }
         }

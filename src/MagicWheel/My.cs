@@ -159,22 +159,22 @@ namespace MagicWheel
                 });
 
                 jqa.Type = "POST";
-                jqa.Success = delegate (object dta, string textStatus, jQueryXmlHttpRequest request)
+                jqa.Success = delegate (object answer, string textStatus, jQueryXmlHttpRequest request)
                 {
                     Dictionary o;
                     string recode;
                     int updtime;
 
-                    if (dta == null || Type.GetScriptType(dta) != "object") return;  // Sometimes get "differntSession"
+                    if (answer == null || Type.GetScriptType(answer) != "object") return;  // Sometimes get "differntSession"
 
-                    o = (Dictionary)dta;
+                    o = (Dictionary)answer;
 
                     if ((recode = (string)o["recode"]) != null)
                     {
                         try {
                             Script.Eval("(" + recode + ")");
-                        } catch (Exception u) {
-                            Inform.Error("{0} doing recode {1}", u.Message, recode);
+                        } catch (Exception ex) {
+                            Inform.Error("{0} doing recode {1}", ex.Message, recode);
                         }
                     }
 
@@ -188,7 +188,7 @@ namespace MagicWheel
                         Storage.SetLocal(LastFileTimeKey, updtime);
                     }
                 };
-                jqa.Error = delegate (jQueryXmlHttpRequest n, string param1, Exception param2)
+                jqa.Error = delegate (jQueryXmlHttpRequest request, string textStatus, Exception error)
                 {
                     _pingOffline = true;
                 };

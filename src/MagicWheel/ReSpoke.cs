@@ -52,9 +52,7 @@ $@"
     }
 
     public static void ReWheel(jQueryEvent e) {
-      var wp = Wheel.Instance.Wp;
-      var Val = _widget.GetValue().Trim();
-      var spokes = Number.ParseInt(Val);
+      var spokes = Number.ParseInt(_widget.GetValue().Trim());
       SetSpokes(spokes);
     }
 

@@ -23,7 +23,7 @@ namespace MagicWheel
         public jQueryObject Element;
         private int _start;
         private int _now;
-        private int _ev;
+        private int _interval;
 
         public void Add()
         {
@@ -31,13 +31,13 @@ namespace MagicWheel
             Element = jQuery.FromHtml("<div class='DoTime'/>").AppendTo(Wheel.Instance.FwOuterEl);
             _all.Add(this);
             _start = new Date().GetTime();
-            _ev = Window.SetInterval(Tick, 1000);
+            _interval = Window.SetInterval(Tick, 1000);
             Tick();
         }
 
         public void Remove()
         {
-            Window.ClearInterval(_ev);
+            Window.ClearInterval(_interval);
             Element.Remove();
         }
 

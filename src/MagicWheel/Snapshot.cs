@@ -33,35 +33,35 @@ namespace MagicWheel
 
         public static void Take()
         {
-            jQueryObject e;
+            jQueryObject pieces;
             double start;
 
-            e = jQuery.Select("div.piece");
+            pieces = jQuery.Select("div.piece");
             start = -45;
-            e.Each(delegate (int i, Element domEl)
+            pieces.Each(delegate (int i, Element domEl)
             {
                 Wheel.Instance.WheelCtx.save();
-                jQueryObject d = jQuery.Select("div.piebox", domEl);
-                FontSize = Number.ParseInt(d.GetCSS("font-size"));
+                jQueryObject boxes = jQuery.Select("div.piebox", domEl);
+                FontSize = Number.ParseInt(boxes.GetCSS("font-size"));
                 LineHeight = FontSize;
-                string color = d.GetCSS("color");
-                var a = new ArcText2(Wheel.Instance.WheelCtx, (int)Wheel.Instance.Cx, (int)Wheel.Instance.Cy, FontSize, LineHeight, color);
+                string color = boxes.GetCSS("color");
+                var arcText = new ArcText2(Wheel.Instance.WheelCtx, (int)Wheel.Instance.Cx, (int)Wheel.Instance.Cy, FontSize, LineHeight, color);
 
-                int rr;
+                int radius;
                 string txt;
 
-                rr = Wheel.Instance.Wp.Radius - LineHeight;
+                radius = Wheel.Instance.Wp.Radius - LineHeight;
 
-                foreach (Element div in d.GetElements())
+                foreach (Element div in boxes.GetElements())
                 {
                     txt = (string)jQuery.FromElement(div).GetDataValue("txt");
-                    a.PrintLine(txt, start, start + 90, rr);
-                    rr -= LineHeight;
+                    arcText.PrintLine(txt, start, start + 90, radius);
+                    radius -= LineHeight;
                 }
                 start += 360d / Wheel.Instance.Wp.Segs;
                 Wheel.Instance.WheelCtx.restore();
             });
-            e.Remove();
+            pieces.Remove();
         }
     }
 }

@@ -405,15 +405,15 @@ textarea.OnTextCopy {
 			get
 			{
 				// Each selector is tried only if the previous one matched nothing.
-				var acon = jQuery.Select(".WheelInPage")
+				var anchor = jQuery.Select(".WheelInPage")
 					.Closest("#wsite-content>div");
-				acon = acon.Length > 0 ? acon : jQuery.Select("#FwCenter")
+				anchor = anchor.Length > 0 ? anchor : jQuery.Select("#FwCenter")
 					.Parent();
-				acon = acon.Length > 0 ? acon : jQuery.Select(".WheelInPage")
+				anchor = anchor.Length > 0 ? anchor : jQuery.Select(".WheelInPage")
 					.Parent();
-				acon = acon.Length > 0 ? acon : jQuery.Select("#wsite-content>div")
+				anchor = anchor.Length > 0 ? anchor : jQuery.Select("#wsite-content>div")
 					.First();
-				return acon;
+				return anchor;
 			}
 		}
 
@@ -642,11 +642,11 @@ textarea.OnTextCopy {
 					Snsb.Defer(delegate
 					{
 						var i = 0;
-						foreach (var seg1 in Input.Data.segs)
+						foreach (var segText in Input.Data.segs)
 						{
 							if (i < Wp.Segs)
 							{
-								DrawTo(seg1, i++);
+								DrawTo(segText, i++);
 							}
 						}
 						if (!Snsb.IsEmpty(Input.Data.were) &&
@@ -900,13 +900,13 @@ textarea.OnTextCopy {
 			_retry = false;
 			foreach (var box in _boxes)
 			{
-				var box1 = _wordIdx;
+				var firstWord = _wordIdx;
 				BoxWrap(("" + box.w).ParseInt());
 				if (_retry)
 				{
 					return;
 				}
-				var slice = _words.Extract(box1, _wordIdx - box1)
+				var slice = _words.Extract(firstWord, _wordIdx - firstWord)
 					.Join(" ")
 					.Trim();
 				var div = jQuery.FromHtml("<div class='piebox nowrap'/>")
@@ -1208,9 +1208,8 @@ textarea.OnTextCopy {
 				.AddDl(
 					delegate(Await aw)
 					{
-						Await aw1 = aw;
 						Dialog.Aw(
-							aw1,
+							aw,
 							jQuery.FromHtml(
 								@"<div>
 <h3>You can</h3>

@@ -50,8 +50,8 @@ namespace TuneUp {
 			Instance = this;
 			PrefixFree.AddStyleOnce(typeof(TuWidget).FullName, Css);
 			Outer = jQuery.FromHtml("<div id='TuWidget' class='widget'/>").InsertBefore(Wheel.DocumentAnchor);
-			jQuery.Document.On(TuData.StartEv, e => Storage.SetSession(TuData._storageKey, Data.topic));
-			string topic = (string)Storage.GetSession(TuData._storageKey, true);
+			jQuery.Document.On(TuData.StartEv, e => Storage.SetSession(TuData.StorageKey, Data.topic));
+			string topic = (string)Storage.GetSession(TuData.StorageKey, true);
 			if(string.IsNullOrEmpty(topic)) {
 				Show();
 				return;

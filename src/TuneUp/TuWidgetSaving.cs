@@ -12,7 +12,7 @@ namespace TuneUp {
 	/// is current yet.
 	/// </summary>
 	public sealed class TuData {
-		public const string _storageKey = "PnxTuneUp";
+		public const string StorageKey = "PnxTuneUp";
 		public const string StartEv = "TuDataStartEv";
 		public const string NextEv = "TuDataNextEv";
 		public const string DoneEv = "TuDataDoneEv";
@@ -160,7 +160,7 @@ namespace TuneUp {
 		/// </summary>
 		public void ClearAw(Await awp) {
 			new Await().AddDl(aw => {
-				Storage.RemoveSession(_storageKey);
+				Storage.RemoveSession(StorageKey);
 				if(!string.IsNullOrEmpty(topic)) SqlStorage.RemoveTopicAw(aw, topic, true);
 				else aw.Done();
 			}).Commit(awp);
@@ -200,7 +200,7 @@ namespace TuneUp {
 		/// Step definitions. TestData returns this shared instance itself, so its changes persist
 		/// across calls.
 		/// </summary>
-		static readonly TuData TestData2 = (TuData)Rx.ReCast(Script.Eval(@"
+		static readonly TuData StepDefinitions = (TuData)Rx.ReCast(Script.Eval(@"
 ({
 	'steps': [
 		{
@@ -266,7 +266,7 @@ namespace TuneUp {
 			.Trim()), typeof(TuData));
 		/// <summary>
 		/// Overrides pageUrl by position: entry i extends step i, so this list needs at least as
-		/// many entries as TestData2.steps (5 each here).
+		/// many entries as StepDefinitions.steps (5 each here).
 		/// </summary>
 		static readonly TuData PageUrls = (TuData)Rx.ReCast(Script.Eval(@"
 ({
@@ -293,7 +293,7 @@ namespace TuneUp {
 
 		static public TuData TestData() {
 			Inform.Debug("Loading tuneup test data");
-			var result = TestData2;
+			var result = StepDefinitions;
 			if(jQuery.Select("html").Is(".pnxWordpress")) {
 				var pages = PageUrls;
 				for(int i = 0; i < result.steps.Count; i++) jQuery.Extend(result.steps[i], pages.steps[i]);
@@ -306,7 +306,7 @@ namespace TuneUp {
 		/// from the definitions survive. Renamed or new definition steps are not added.
 		/// </summary>
 		public static void MergeNewData(TuData tu) {
-			foreach(var newStep in TestData2.steps) {
+			foreach(var newStep in StepDefinitions.steps) {
 				foreach(var savedStep in tu.steps) {
 					if(newStep.name == savedStep.name) {
 						jQuery.Extend(savedStep, newStep);

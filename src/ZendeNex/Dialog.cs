@@ -80,14 +80,14 @@ namespace ZendeNex
                         DialogOption.Hide, new System.Collections.Dictionary(
                                 "effect", "explode", "duration", 400),
                         DialogOption.Buttons, buttons,
-                        DialogEvents.Close, new Action(Iq));
+                        DialogEvents.Close, new Action(OnDialogClose));
             // Every remaining field of opt is copied over the defaults, so a caller can override
             // title, width or position.
             jQuery.Extend(ops, opt);
             dlg.AppendTo(Document.Body);
             dlg.Dialog(ops);
 
-            void Iq()
+            void OnDialogClose()
             {
                 // Destroy comes before Remove so the widget unbinds from the element it is
                 // attached to.
@@ -103,7 +103,7 @@ namespace ZendeNex
             return delegate (jQueryEvent e)
             {
                 // jQuery UI calls a button handler with this set to the dialog element, so the
-                // handler needs no captured reference; the close handler Iq then tears the dialog
+                // handler needs no captured reference; the close handler OnDialogClose then tears the dialog
                 // down.
                 jQuery.This.Plugin<DialogObject>().Dialog(DialogMethod.Close);
                 if (fn != null) fn();
