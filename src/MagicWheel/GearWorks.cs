@@ -68,7 +68,7 @@ namespace MagicWheel
             int sduration;
 
             spintype = width < 0 ? "spincc" : "spincw";
-            width = (int)Math.Abs(width);
+            width = Math.Abs(width);
             sduration = width * 10000 / 188;
             jQuery.Select(id).Remove();
 

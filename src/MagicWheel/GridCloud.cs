@@ -235,7 +235,7 @@ namespace MagicWheel
             get
             {
                 // With no items this returns null instead of an empty grid.
-                if (_instance == null || _instance.CloudItems == null | _instance.CloudItems.Count == 0)
+                if (_instance == null || _instance.CloudItems == null || _instance.CloudItems.Count == 0)
                     return null;
 
                 // items is the live CloudItems list, not a copy.
@@ -291,7 +291,7 @@ namespace MagicWheel
 
         public void DoOnMyGrid(jQueryEvent e)
         {
-            var dog = new GridEditor(this, jQuery.FromElement(e.Target));
+            new GridEditor(this, jQuery.FromElement(e.Target));
             Snsb.CancelEvent(e);
             Dom.UnFocus();
         }
@@ -591,7 +591,7 @@ namespace MagicWheel
         {
             // Scales the current width by the font ratio. For example, 120 px at 20 px font
             // becomes 180 px at 30 px.
-            return (int) (((item.GetWidth()/Number.ParseInt(item.GetCSS("font-size"))))*fontSize);
+            return item.GetWidth() / Number.ParseInt(item.GetCSS("font-size")) * fontSize;
         }
 
         private void Reanimate(jQueryObject el)

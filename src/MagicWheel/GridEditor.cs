@@ -255,29 +255,27 @@ div.gridEditDragItem {
     private jQueryEventHandler CxDeleteGrid(string n) {
       return (e) => {
         Snsb.CancelEvent(e);
-        var self = this;
-        new AskDelete(jQuery.FromElement(e.Target), Element, (Action)(() => self.DoDeleteGrid(n)));
+        new AskDelete(jQuery.FromElement(e.Target), Element, () => DoDeleteGrid(n));
       };
     }
 
     private jQueryEventHandler CxDeleteItem(string n) {
       return (e) => {
         Snsb.CancelEvent(e);
-        var self = this;
-        new AskDelete(jQuery.FromElement(e.Target), Element, (Action)delegate {
-          self._cloud.CloudItems.Remove(n);
-          self._cloud.Refresh();
-          self.FillGridItems(jQuery.Select("#CurrentGrid ul", self.MyBody));
+        new AskDelete(jQuery.FromElement(e.Target), Element, delegate {
+          _cloud.CloudItems.Remove(n);
+          _cloud.Refresh();
+          FillGridItems(jQuery.Select("#CurrentGrid ul", MyBody));
           // Only a named grid is written back; with no name, SaveGrid would prompt in the middle
           // of a delete.
-          if (!string.IsNullOrEmpty(self._cloud.Name)) self.SaveGrid();
+          if (!string.IsNullOrEmpty(_cloud.Name)) SaveGrid();
         });
       };
     }
 
     private Func<jQueryObject> CxDragItem(jQueryObject li, string n) {
       // The drag helper is a copy of the item text, sized to the list item's current width.
-      return () => jQuery.FromHtml("<div class='gridEditDragItem'/>").Text(n).CSS(new Dictionary(new object[] { "width", li.GetWidth() }));
+      return () => jQuery.FromHtml("<div class='gridEditDragItem'/>").Text(n).CSS(new Dictionary("width", li.GetWidth()));
     }
 
     private void OnDrop(jQueryEvent e, DropEvent ui) {
@@ -321,13 +319,12 @@ div.gridEditDragItem {
     /// Runs inside the caller's Await chain; both lists are filled only after the topic has loaded.
     /// </summary>
     public void LoadGridsAw(Await awp) {
-      var self = this;
       new Await()
         .AddAw(SqlStorage.LoadTopicAw, MyTopic, typeof(SavedGrids))
         .AddDx(delegate (Await aw) {
-          self._grids = (SavedGrids)aw.Result;
-          self.FillGridItems(self._ulItems);
-          self.FillGridsList(self._ulGrids);
+          _grids = (SavedGrids)aw.Result;
+          FillGridItems(_ulItems);
+          FillGridsList(_ulGrids);
         })
         .Commit(awp);
     }

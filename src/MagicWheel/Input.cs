@@ -319,7 +319,7 @@ textarea.Input {
             TriggerChanged();
             // Only the keyboard advances, and never past the last slice. Empty text reopens the
             // same slice; otherwise the next one opens.
-            if (seg < _wheel.Wp.Segs - 1 && e.Type == "keydown") { Action next = delegate { int v = string.IsNullOrEmpty(text) ? seg : seg + 1; _wheel.Slices[v].Edit(); }; Snsb.Defer(next); }
+            if (seg < _wheel.Wp.Segs - 1 && e.Type == "keydown") { Snsb.Defer(delegate { int v = string.IsNullOrEmpty(text) ? seg : seg + 1; _wheel.Slices[v].Edit(); }); }
             Snsb.Defer(delegate { _wheel.DrawTo(text, seg, delegate
             {
                 // Only on a slice's first fill: shrink the starting-text box, add a balloon, then

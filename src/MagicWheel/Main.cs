@@ -161,7 +161,7 @@ h3.instructions {
                     // Moves back by the toolbar height, never below 0. With scroll top 50 and a
                     // toolbar of 80, it scrolls to 0.
                     if (!Surface.HiderShown)
-                        Dom.ScrollToPosAw(Await.AsyncAw, (int)Math.Max(0, Dom.DocumentScrollTop() - jQuery.Select("#PnxToolWrapper").GetOuterHeight()));
+                        Dom.ScrollToPosAw(Await.AsyncAw, Math.Max(0, Dom.DocumentScrollTop() - jQuery.Select("#PnxToolWrapper").GetOuterHeight()));
                 });
             });
         }

@@ -14,7 +14,7 @@ namespace MagicWheel {
       // The div is appended to the host before Position is applied, because jQuery UI position
       // measures the element's laid-out offset.
       Element = jQuery.FromHtml("<div class='myPopBtn' style='position: absolute'/>");
-      Button = ((jQueryObject)jQuery.FromHtml("<button/>").Plugin<ButtonObject>().Button()).AppendTo(Element);
+      Button = jQuery.FromHtml("<button/>").Plugin<ButtonObject>().Button().AppendTo(Element);
       Button.Html(options.face);
       Element.AppendTo(options.host);
       if (options.position != null) Element.Plugin<PositionObject>().Position(options.position);

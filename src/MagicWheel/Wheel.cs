@@ -1319,7 +1319,7 @@ textarea.OnTextCopy {
 			{
 				text += string.Format(
 					"{0}. {1}\r\n",
-					i = i + 1,
+					++i,
 					spoke
 					);
 			}
@@ -1374,7 +1374,7 @@ textarea.OnTextCopy {
 			Snsb.Defer(delegate
 			{
 				DrawTo(text, seg);
-			}, seg * Number.ParseInt((float)(800 / Wp.Segs - 30)));
+			}, seg * (800 / Wp.Segs - 30));
 		}
 
 		/// <summary>
@@ -1519,7 +1519,7 @@ textarea.OnTextCopy {
 			{
 				_ctx.beginPath();
 				_ctx.moveTo(Cx, Cy);
-				_ctx.arc(Cx, Cy, Wp.Radius, (i).ToRadians(), (i + angle).ToRadians());
+				_ctx.arc(Cx, Cy, Wp.Radius, i.ToRadians(), (i + angle).ToRadians());
 				_ctx.lineTo(Cx, Cy);
 				_ctx.stroke();
 				_ctx.fill();

@@ -71,7 +71,7 @@ namespace MagicWheel {
                     "width", toCover.GetOuterWidth(),
                     "height", toCover.GetOuterHeight()
                 )).AppendTo(MyBody);
-                Element = (PositionObject)(object)jQuery.FromHtml("<div class='askDeleteDiv'/>")
+                Element = (PositionObject)jQuery.FromHtml("<div class='askDeleteDiv'/>")
                     .Append(string.Format("<span>{0}</span>", text))
                     .AppendTo(Cover);
                 // Namespaced so Close can unbind exactly these handlers. Esc cancels and Enter

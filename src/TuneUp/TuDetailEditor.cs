@@ -113,13 +113,13 @@ namespace TuneUp {
                     .On("click.tue", GoCv(step));
                 inc++;
             }
-            ((jQueryObject)jQuery.FromHtml(string.Format("<button class='quitBtn fadeBtn'>{0}</button>",
+            jQuery.FromHtml(string.Format("<button class='quitBtn fadeBtn'>{0}</button>",
                 _widget.Data.done ? "close session" : "quit session"))
-                .Plugin<ButtonObject>().Button())
+                .Plugin<ButtonObject>().Button()
                 .AppendTo(Element)
                 .On("click.tue", e => Quit());
-            var skip = ((jQueryObject)jQuery.FromHtml("<button class='skipBtn fadeBtn' title='skip this step'>skip step</button>")
-                .Plugin<ButtonObject>().Button())
+            var skip = jQuery.FromHtml("<button class='skipBtn fadeBtn' title='skip this step'>skip step</button>")
+                .Plugin<ButtonObject>().Button()
                 .AppendTo(Element)
                 .On("click.tue", e => _widget.Data.Next());
             // Skipping from the final step would clear the session and reload, so the button is
@@ -139,8 +139,8 @@ namespace TuneUp {
 
             jQuery.FromHtml("<div class='spacer'/>").AppendTo(Element);
 
-            ((AccordionObject)(object)list).Accordion();
-            ((AccordionObject)(object)list).Accordion(AccordionMethod.Option, AccordionOption.Active, _widget.Data.step);
+            ((AccordionObject)list).Accordion();
+            ((AccordionObject)list).Accordion(AccordionMethod.Option, AccordionOption.Active, _widget.Data.step);
             Dom.ScrollInViewAw(Await.AsyncAw, Element);
             Element.Hide().SlideDown(350);
             Dom.UnFocus();

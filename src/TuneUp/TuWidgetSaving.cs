@@ -51,7 +51,7 @@ namespace TuneUp {
 		/// Step count less one, never below zero: 5 steps give 4, and 0 steps give 0.
 		/// </summary>
 		public int Steps {
-			get { return (int)Math.Max(steps.Count - 1, 0); }
+			get { return Math.Max(steps.Count - 1, 0); }
 		}
 
 		/// <summary>
@@ -138,8 +138,7 @@ namespace TuneUp {
 				Save();
 				jQuery.Document.Trigger(NextEv);
 				string url = "/"+PageUrl;
-				Action fn = () => BrowserUser.Relink(url, Window.Top);
-				Snsb.Defer(fn);
+				Snsb.Defer(() => BrowserUser.Relink(url, Window.Top));
 			}
 		}
 
