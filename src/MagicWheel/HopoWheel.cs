@@ -53,7 +53,7 @@ namespace MagicWheel {
         // 68000 ms is the 68 seconds named in the dialog. The finish event fires each time this
         // handler runs.
         Snsb.Defer(delegate {
-          jQuery.Document.Trigger("PnxWheelFinishEv");
+          jQuery.Document.Trigger(Yatta.WheelFinishEv);
         }, 68000);
       };
       // The first time in a session, the handler runs from the dialog's OK. After that it runs at

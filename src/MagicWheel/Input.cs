@@ -344,7 +344,7 @@ textarea.Input {
             if (_editing != null && _editing.Length > 0) _editing.Parent().Remove();
             string text = Data.were ?? "";
             // Pinged only when the starting text is still empty.
-            if (string.IsNullOrEmpty(text)) My.Ping("StartFw");
+            if (string.IsNullOrEmpty(text)) My.Ping(My.KyStartFw);
             PositionObject outer = (PositionObject)jQuery.FromHtml("<div id='InputOuter' class='InputWere'><textarea class='Input'></textarea></div>").AppendTo(Document.Body);
             _editing = jQuery.Select(".Input", outer).Value(text)
                 .Keydown(OnWereKey).Blur(EndWereEdit).AddClass("inputBlur");

@@ -145,7 +145,7 @@ h3.instructions {
                         // The load ping is sent from every page except index.html.
                         if (Window.Location.Pathname.IndexOf("index.html") == -1)
                         {
-                            My.Ping("LoadFwPage");
+                            My.Ping(My.KyLoadFwPage);
                         }
              
                         Memes.Load();

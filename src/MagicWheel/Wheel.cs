@@ -395,7 +395,7 @@ textarea.OnTextCopy {
 					// Only the current wheel redraws on a resize.
 					jQuery.FromObject(Window.Self)
 						.Off("resize").Resize(RedrawWheel);
-					My.Ping("NewFwPage");
+					My.Ping(My.KyNewFwPage);
 				});
 			}, delay);
 		}
@@ -1155,7 +1155,7 @@ textarea.OnTextCopy {
 			Yatta.UnYatta();
 			Balloons.Clear();
 			Dom.UnFocus();
-			My.Ping("EraseFw",
+			My.Ping(My.KyEraseFw,
 				delegate
 				{
 					Input.EraseAll(this);
@@ -1210,15 +1210,7 @@ textarea.OnTextCopy {
 					{
 						Dialog.Aw(
 							aw,
-							jQuery.FromHtml(
-								@"<div>
-<h3>You can</h3>
-<ol class='SaveMsg'>
-<li>Save your wheel privately so that you can access it later.</li>
-<li>Share a copy of your wheel which can be viewed by others and shared on social networks.</li>
-<li>Copy and Paste the text of your wheel.</li>
-</ol>
-</div>"),
+							jQuery.FromHtml("<div>" + SaveMsg + "</div>"),
 							new PnxDialogOptions(
 								"okFace",
 								"cancel",

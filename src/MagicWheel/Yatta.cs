@@ -38,7 +38,7 @@ namespace MagicWheel
                 if (after != null) after();
                 if (Wheel.Instance.Wp.OnYattaEnd != null) Wheel.Instance.Wp.OnYattaEnd();
                 else jQuery.Document.Trigger(WheelFinishEv);
-                My.Ping("CompleteFw");
+                My.Ping(My.KyCompleteFw);
                 Snsb.Defer(delegate
                 {
                     if (Wheel.Instance.Wp.DoFireworks)

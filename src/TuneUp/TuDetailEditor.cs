@@ -86,7 +86,7 @@ namespace TuneUp {
             Element = jQuery.FromHtml("<div id='TuDetailEditor' class='tuWidgetEditor AboveHider'/>")
                 .InsertAfter(jQuery.Select("#TuDetailsBtn", _widget.GoldText));
             PrefixFree.AddStyleOnce(typeof(TuDetailEditor).FullName, Css);
-            jQuery.Document.On("TuDataNextEv.tue TuDataDoneEv.tue", Close);
+            jQuery.Document.On(TuData.NextEv + ".tue " + TuData.DoneEv + ".tue", Close);
             var current = _widget.Data.CurrentStep;
             var list = jQuery.FromHtml("<div id='StepList'/>").AppendTo(Element);
             int inc = 0;
