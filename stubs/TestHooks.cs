@@ -1,4 +1,4 @@
-// Test entry points: they call the first commit's library pieces that nothing in the program calls yet
+// Test entry points: they call the library pieces that nothing in the program calls yet
 // (Dialog.Aw options no caller passes, AskOk, AskOkCancel, GearWorks, MyPopBtn opening a MyPop, WheelExport.DeepUrl).
 // Each callback pushes its name onto window.hookLog.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Jobs 15 and 16: the vision cloud of the tune-up session's first step, and its "my visions" pop-up.
+// The vision cloud of the tune-up session's first step, and its "my visions" pop-up.
 'use strict';
 const { test, after } = require('node:test');
 const assert = require('node:assert');
@@ -56,7 +56,7 @@ async function grids(s) {
   return (await s.store()).topics['/PnxTools/Grids'].grids;
 }
 
-test('job 15: words typed into the cloud float in it and survive a reload', async () => {
+test('words typed into the cloud float in it and survive a reload', async () => {
   const s = await startServer();
   const page = await openCloud(s);
   await page.click('.GridCloudPrompt');
@@ -90,7 +90,7 @@ test('a stored "no border" choice keeps the cloud borderless', async () => {
   assertNoErrors(page);
 });
 
-test('job 16: "my visions" saves, lists, loads, fills and deletes grids kept on the server', async () => {
+test('"my visions" saves, lists, loads, fills and deletes grids kept on the server', async () => {
   const s = await startServer();
   const page = await openCloud(s);
   await add(page, ['joy', 'peace']);

@@ -33,7 +33,7 @@ const editor = p => js(p, () => { const t = document.querySelector('textarea.Inp
 const pieceText = (p, i) => js(p, i => document.querySelector('#Piece' + i).textContent, i);
 const pings = async item => (await server.pings()).filter(x => x.Item === item).map(x => JSON.parse(x.Data));
 
-test('job 2: fill a focus wheel', async () => {
+test('fill a focus wheel', async () => {
   page = await open('focus-wheel.html');
   await js(page, () => jQuery(document).on('PnxWheelFinishEv', () => window.finished = (window.finished || 0) + 1));
   await click(page);
@@ -74,7 +74,7 @@ test('job 2: fill a focus wheel', async () => {
   assertNoErrors(page);
 });
 
-test('job 3: a click on a slice edits that slice, after the spin too', async () => {
+test('a click on a slice edits that slice, after the spin too', async () => {
   for (const [k, side] of [[4, 0.4], [9, -0.4]]) {
     await click(page, k, 12, side);
     await type(page, null, null);
@@ -94,7 +94,7 @@ test('job 3: a click on a slice edits that slice, after the spin too', async () 
   assertNoErrors(page);
 });
 
-test('job 9: copy text shows the wheel as text until closed', async () => {
+test('copy text shows the wheel as text until closed', async () => {
   await page.click('#SaveBtn');
   const text = await js(page, () => document.querySelector('textarea.OnTextCopy').value);
   assert.ok(text.startsWith('I feel stuck\n\nI am free\n\n1. slice 1\nmore\n2. slice 2\n'), text);
@@ -104,7 +104,7 @@ test('job 9: copy text shows the wheel as text until closed', async () => {
   assertNoErrors(page);
 });
 
-test('job 10: a theme swatch restyles the wheel, text kept', async () => {
+test('a theme swatch restyles the wheel, text kept', async () => {
   const rim = () => js(page, () => [...document.querySelector('#Pie').getContext('2d').getImageData(350, 40, 1, 1).data].join());
   assert.strictEqual(await rim(), '165,206,232,255');
   await page.click('#Choosers .Swatch.Rose');
@@ -114,7 +114,7 @@ test('job 10: a theme swatch restyles the wheel, text kept', async () => {
   assertNoErrors(page);
 });
 
-test('job 11: a window resize redraws the wheel and keeps its data', async () => {
+test('a window resize redraws the wheel and keeps its data', async () => {
   await js(page, () => document.querySelector('#Piece0').old = 1);
   await page.setViewportSize({ width: 900, height: 900 });
   await wait(page, () => !document.querySelector('#Piece0').old && document.querySelector('#CenterText'));
@@ -129,7 +129,7 @@ test('job 11: a window resize redraws the wheel and keeps its data', async () =>
   assertNoErrors(page);
 });
 
-test('job 8: erase pings with stats and theme, clears the text and rebuilds the wheel', async () => {
+test('erase pings with stats and theme, clears the text and rebuilds the wheel', async () => {
   await js(page, () => document.querySelector('#CenterText').old = 1);
   // With animations off the spin ends at once, before the staggered slice redraws, as on a slow machine.
   await js(page, () => jQuery.fx.off = true);
@@ -153,11 +153,11 @@ test('erase with no words sends no EraseFw ping but still rebuilds', async () =>
   await js(p, () => document.querySelector('#CenterText').old = 1);
   await p.click('#ClearBtn');
   await wait(p, () => document.querySelector('#CenterText') && !document.querySelector('#CenterText').old);
-  assert.strictEqual((await pings('EraseFw')).length, 1); // the one from job 8 only
+  assert.strictEqual((await pings('EraseFw')).length, 1); // the one from the erase test above only
   assertNoErrors(p);
 });
 
-test('job 7: the spokes selector rebuilds the wheel with that count, text kept', async () => {
+test('the spokes selector rebuilds the wheel with that count, text kept', async () => {
   const p = await open('appreciation.html');
   await click(p);
   await type(p, 'my family');

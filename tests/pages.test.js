@@ -1,4 +1,4 @@
-// Job 1: each wheel page opens with its own wheel, controls and load pings.
+// Each wheel page opens with its own wheel, controls and load pings.
 'use strict';
 const { test, after } = require('node:test');
 const assert = require('node:assert');

@@ -1,4 +1,4 @@
-// Jobs 19-21: dialogs, prompts and library pieces without callers (those through stubs/TestHooks.cs).
+// Dialogs, prompts and library pieces without callers (those through stubs/TestHooks.cs).
 'use strict';
 const { test, after } = require('node:test');
 const assert = require('node:assert');
@@ -17,7 +17,7 @@ async function open(file) {
 }
 const texts = (page, sel) => page.locator(sel).allTextContents();
 
-test('job 19: Dialog.Aw keeps custom buttons first, then cancel, then OK; warn icon; onClose; the awaiter goes on', async () => {
+test('Dialog.Aw keeps custom buttons first, then cancel, then OK; warn icon; onClose; the awaiter goes on', async () => {
   const page = await open('focus-wheel.html');
   await page.hook('Dialog', true, false);
   await page.waitForSelector('.pnxDialog');
@@ -39,7 +39,7 @@ test('job 19: Dialog.Aw keeps custom buttons first, then cancel, then OK; warn i
   assertNoErrors(page);
 });
 
-test('job 20: AskOk and AskOkCancel: Enter confirms, Escape or cancel cancels, the cover sits above the wheel and goes', async () => {
+test('AskOk and AskOkCancel: Enter confirms, Escape or cancel cancels, the cover sits above the wheel and goes', async () => {
   const page = await open('focus-wheel.html');
   await page.hook('AskOk', 'Done?');
   await page.waitForSelector('.askDeleteDiv >> text=Done?');
@@ -62,7 +62,7 @@ test('job 20: AskOk and AskOkCancel: Enter confirms, Escape or cancel cancels, t
   assertNoErrors(page);
 });
 
-test('job 21: gears spin, MyPopBtn opens a MyPop that closes again, DeepUrl', async () => {
+test('gears spin, MyPopBtn opens a MyPop that closes again, DeepUrl', async () => {
   const page = await open('focus-wheel.html');
   await page.hook('PutGear', '#Gear4', 'nsb/fw/images/gear188.png', -188);
   await page.waitForSelector('.WheelWheel > #Gear4.spincc', { state: 'visible' });

@@ -1,4 +1,4 @@
-// Jobs 17 and 18: the tune-up session across the pages, and its step details.
+// The tune-up session across the pages, and its step details.
 'use strict';
 const { test, after } = require('node:test');
 const assert = require('node:assert');
@@ -58,7 +58,7 @@ const next = async page => {
   await page.click('#TuNextBtn', { timeout: 10000 });
 };
 
-test('job 17: a session runs its steps in order across the pages', async () => {
+test('a session runs its steps in order across the pages', async () => {
   const s = await startServer();
   const page = await start(s, { clock: true });
   await seen(page, '1', NAMES[0]);
@@ -98,7 +98,7 @@ test('job 17: a session runs its steps in order across the pages', async () => {
   assertNoErrors(page);
 });
 
-test('job 18: step details list, skip, show/hide time, jump back, quit', async () => {
+test('step details list, skip, show/hide time, jump back, quit', async () => {
   const s = await startServer();
   const page = await start(s);
   await page.click('#TuDetailsBtn', { timeout: 20000 });

@@ -426,7 +426,7 @@ textarea.Input {
         }
         #endregion
 
-        #region 4. Keys
+        #region Keys
 
         public List<int> SegCenter(jQueryObject elToPlace, int seg, double rad)
         {
