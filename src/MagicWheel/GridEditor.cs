@@ -179,8 +179,7 @@ div.gridEditDragItem {
 }
 ";
 
-    public
-    const string MyTopic = "/PnxTools/Grids";
+    public const string MyTopic = "/PnxTools/Grids";
 
     /// <summary>
     /// Null until LoadGridsAw finishes, and FillGridsList and SaveGrid dereference it, so both need

@@ -8,8 +8,7 @@ namespace MagicWheel {
     /// <summary>
     /// Session-storage key, so the timer explanation is shown once per browser session.
     /// </summary>
-    private
-    const string SeenHopoTimerMsg = "Wheel-SeenHopoTmrMsg";
+    private const string SeenHopoTimerMsg = "Wheel-SeenHopoTmrMsg";
 
     private bool _timesShowing;
 

@@ -7,14 +7,14 @@ using ZendeNex;
 namespace MagicWheel {
   public class ReSpoke {
     const string Css =
-$@"
-#SegWidget {{
+@"
+#SegWidget {
     position: absolute;
     top: -32px;
     left: 539px;
     font-size: .9em;
     z-index: 1;
-}}
+}
 ";
 
     private static jQueryObject _widget;

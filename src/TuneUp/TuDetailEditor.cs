@@ -163,7 +163,7 @@ namespace TuneUp {
             Element.SlideUp(350, () => Element.Remove());
         }
 
-        public  void Quit() {
+        public void Quit() {
             _instance = null;
             // The editor is removed and the widget quit only after the whole widget has slid away.
             _widget.Outer.SlideUp(350, () => {

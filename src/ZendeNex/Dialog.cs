@@ -95,7 +95,7 @@ namespace ZendeNex
                 dlg.Remove();
                 if (opt.onClose != null) opt.onClose();
                 awp.Done();
-            };
+            }
         }
 
         public static jQueryEventHandler CloseCx(Action fn)
