@@ -126,18 +126,18 @@ img.Spinner32 {
             Snsb.Defer(delegate
             {
                 string easing;
-                double deg, tl, tt;
-                jQueryObject d;
+                double rad, tl, tt;
+                jQueryObject balloon;
 
                 easing = _easings[seg];
 
                 jQuery.Select("div.InnerHearts").Show();
 
-                deg = Trig.ToRadians(180 - Wheel.Instance.SegmentToDeg(seg));
-                tl = Wheel.Instance.Cx - 26 - (Wheel.Instance.Wp.Radius + 18) * Math.Cos(deg);
-                tt = Wheel.Instance.Cy + 12 - (Wheel.Instance.Wp.Radius + 18) * Math.Sin(deg);
+                rad = Trig.ToRadians(180 - Wheel.Instance.SegmentToDeg(seg));
+                tl = Wheel.Instance.Cx - 26 - (Wheel.Instance.Wp.Radius + 18) * Math.Cos(rad);
+                tt = Wheel.Instance.Cy + 12 - (Wheel.Instance.Wp.Radius + 18) * Math.Sin(rad);
 
-                d = jQuery.FromHtml("<img class='ImgBalloon stylable'/>").AppendTo("div.InnerHearts")
+                balloon = jQuery.FromHtml("<img class='ImgBalloon stylable'/>").AppendTo("div.InnerHearts")
                             .CSS(new
                             {
                                 top = Wheel.Instance.Cy,
@@ -148,17 +148,17 @@ img.Spinner32 {
 
                 if (Wheel.Instance.Wp.OnHeartClick != null)
                 {
-                    d.Click(delegate (jQueryEvent e)
+                    balloon.Click(delegate (jQueryEvent e)
                     {
                         Wheel.Instance.Wp.OnHeartClick(
                             (int)jQuery.FromElement(e.Target).GetDataValue("seg"));
                     });
                 }
 
-                if (Wheel.Instance.Style.bAw) d.AddClass("desaturate");
+                if (Wheel.Instance.Style.bAw) balloon.AddClass("desaturate");
 
                 var rc = seg*360/Wheel.Instance.Wp.Segs - 3;
-                AnimateRotate.ARotate(d, rc, new
+                AnimateRotate.ARotate(balloon, rc, new
                 {
                     duration = 1200,
                     easing,
@@ -176,19 +176,19 @@ img.Spinner32 {
         {
             jQuery.Select("img.ImgBalloon").Each(delegate(int i, Element domEl)
             {
-                jQueryObject d;
-                int s;
+                jQueryObject balloon;
+                int balloonSeg;
 
-                d = jQuery.FromElement(domEl);
-                s = (int)d.GetDataValue("seg");
+                balloon = jQuery.FromElement(domEl);
+                balloonSeg = (int)balloon.GetDataValue("seg");
 
-                if (s <= seg)
+                if (balloonSeg <= seg)
                 {
-                    d.Attribute("src", HeartImg);
+                    balloon.Attribute("src", HeartImg);
                 }
                 else
                 {
-                    d.Attribute("src", HeartImg2);
+                    balloon.Attribute("src", HeartImg2);
                 }
             });
         }
@@ -197,19 +197,19 @@ img.Spinner32 {
         {
             jQuery.Select("img.ImgBalloon").Each(delegate (int i, Element domEl)
             {
-                jQueryObject d;
-                int s;
+                jQueryObject balloon;
+                int balloonSeg;
 
-                d = jQuery.FromElement(domEl);
-                s = (int)d.GetDataValue("seg");
+                balloon = jQuery.FromElement(domEl);
+                balloonSeg = (int)balloon.GetDataValue("seg");
 
-                if (s <= seg)
+                if (balloonSeg <= seg)
                 {
-                    d.Attribute("src", HeartImg2);
+                    balloon.Attribute("src", HeartImg2);
                 }
                 else
                 {
-                    d.Attribute("src", HeartImg);
+                    balloon.Attribute("src", HeartImg);
                 }
             });
         }

@@ -834,9 +834,9 @@ textarea.OnTextCopy {
 			Wp.SlicePadding = 15 - Wp.Segs;
 			// Line height is 1.25 times the font size, truncated: 20px gives 25 and 13px gives 16.
 			_lh = ("" + (_px * 1.25)).ParseInt();
-			var adivs360 = 360d / Wp.Segs / 2;
-			var angle1 = 270 - adivs360 + Wp.SlicePadding;
-			var angle2 = 270 + adivs360 - Wp.SlicePadding;
+			var halfSlice = 360d / Wp.Segs / 2;
+			var angle1 = 270 - halfSlice + Wp.SlicePadding;
+			var angle2 = 270 + halfSlice - Wp.SlicePadding;
 			const int innerPad = 14;
 			double tweakExtra;
 			// Vertical offset applied to each line box, chosen by segment count; it is zero beyond
@@ -1588,10 +1588,10 @@ textarea.OnTextCopy {
 
 		public int CursorSegToDeg(int seg)
 		{
-			var adivs360 = 360d / Wp.Segs;
+			var sliceAngle = 360d / Wp.Segs;
 			// The last term evaluates to 90 whatever Rotated is. With 8 segments, segment 0 starts
 			// at -112.5 degrees, rounded to -112.
-			var deg = (seg * adivs360) - (adivs360 / 2) - (int)(Rotated - (Rotated - 90));
+			var deg = (seg * sliceAngle) - (sliceAngle / 2) - (int)(Rotated - (Rotated - 90));
 			return (int)Math.Round(deg);
 		}
 
